@@ -1,0 +1,451 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using System.Windows;
+using Windows.Networking;
+using Windows.Storage.Streams;
+
+namespace BRIBENO
+{
+    public class Bluetooth
+    {
+        /// <summary>
+        /// Static, so all instances share one connection and opening a port on any instance
+        /// replaces it for every one.
+        /// </summary>
+        public static Windows.Networking.Sockets.StreamSocket socket = new Windows.Networking.Sockets.StreamSocket();
+        public DataWriter _dataWriter;
+        public DataReader _dataReader;
+        public static byte[] promptstring = new byte[100];
+
+        /// <summary>
+        /// async void, so callers cannot await the connection. A command sent straight after this
+        /// may find _dataWriter not yet set.
+        /// </summary>
+        public async void openport(String macaddress)
+        {
+            if (socket != null)
+            {
+                socket.Dispose();
+            }
+            try
+            {
+                socket = new Windows.Networking.Sockets.StreamSocket();
+                HostName serverHost = new HostName(macaddress);
+                // Service name "1" selects the serial port profile channel on the device.
+                await socket.ConnectAsync(serverHost, "1"); //1 represent Serial Communication(SPP)
+                this._dataReader = new DataReader(socket.InputStream);
+                this._dataWriter = new DataWriter(socket.OutputStream);
+            }
+            catch (Exception)
+            {
+                // After a failed connect the socket field is null, so closeport and a later
+                // openport depend on that state.
+                socket.Dispose();
+                socket = null;
+            }
+        }
+        public void closeport()
+        {
+            // Throws if the last openport failed, because socket is then null.
+            socket.Dispose();
+        }
+        /// <summary>
+        /// Each send is async void, so calls made one after another are not awaited and a failure
+        /// cannot reach the caller.
+        /// </summary>
+        public async void sendcommand(String message)
+        {
+            byte[] sendingbuffer;
+            int Length;
+            uint storeAsyncResult;
+            sendingbuffer = Encoding.UTF8.GetBytes(message);
+            Length = sendingbuffer.Length;
+            // Note that MeasureString only measures the text; the bytes actually sent come from
+            // the UTF8 encoding above.
+            UInt32 MessageLength = this._dataWriter.MeasureString(message);
+            this._dataWriter.WriteBytes(sendingbuffer);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+        }
+
+        public async void sendcommand(byte[] message)
+        {
+            byte[] sendingbuffer;
+            int Length;
+            uint storeAsyncResult;
+            sendingbuffer = message;
+            Length = message.Length;
+            this._dataWriter.WriteBytes(sendingbuffer);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+        }
+        public async Task<Byte[]> sendcommandandfeedback(String message)
+        {
+            byte[] sendingbuffer;
+            int Length;
+            uint MessageLength;
+            uint storeAsyncResult;
+            DataReader localDataReaderObject;
+            uint loadAsyncResult;
+            byte[] readingbuffer;
+            sendingbuffer = System.Text.Encoding.UTF8.GetBytes(message);
+            Length = sendingbuffer.Length;
+            MessageLength = this._dataWriter.MeasureString(message);
+            this._dataWriter.WriteBytes(sendingbuffer);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+            // Blocks the calling thread for a fixed 1.5 s so the printer has time to answer before
+            // the read starts.
+            System.Threading.Thread.Sleep(1500);
+
+            this._dataReader.InputStreamOptions = InputStreamOptions.Partial; //Read task is complete when any data is received
+
+            localDataReaderObject = _dataReader;
+            // Returns after the first chunk of up to 1024 bytes, so a longer or slower answer may
+            // arrive only partly.
+            loadAsyncResult = await localDataReaderObject.LoadAsync(1024);
+            readingbuffer = new byte[localDataReaderObject.UnconsumedBufferLength];
+            localDataReaderObject.ReadBytes(readingbuffer);
+            // Stores the last reply in the shared static field, so every instance sees the most
+            // recent answer from any call.
+            promptstring = readingbuffer;
+
+            return readingbuffer;
+        }
+        public async Task<Byte[]> sendcommandandfeedback(byte[] message)
+        {
+            byte[] sendingbuffer;
+            int Length;
+            uint storeAsyncResult;
+            DataReader localDataReaderObject;
+            uint loadAsyncResult;
+            byte[] readingbuffer;
+            sendingbuffer = message;
+            Length = message.Length;
+            this._dataWriter.WriteBytes(sendingbuffer);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+            System.Threading.Thread.Sleep(1500);
+
+            this._dataReader.InputStreamOptions = InputStreamOptions.Partial; //Read task is complete when any data is received
+
+            localDataReaderObject = _dataReader;
+            loadAsyncResult = await localDataReaderObject.LoadAsync(1024);
+            readingbuffer = new byte[localDataReaderObject.UnconsumedBufferLength];
+            localDataReaderObject.ReadBytes(readingbuffer);
+            promptstring = readingbuffer;
+            return readingbuffer;
+        }
+        public async void clearbuffer()
+        {
+            string message;
+            byte[] sendingbuffer;
+            int Length;
+            uint storeAsyncResult;
+            message = "CLS\n";
+            sendingbuffer = Encoding.UTF8.GetBytes(message);
+            Length = sendingbuffer.Length;
+            this._dataWriter.WriteBytes(sendingbuffer);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+        }
+
+        public async void setup(int width, int height, int speed, int density, int sensor, int sensor_distance, int sensor_offset)
+        {
+            String commandline;
+            String sizestring;
+            String speedstring;
+            String densitystring;
+            String sensorstring;
+            byte[] sendingbuffer;
+            int Length;
+            uint storeAsyncResult;
+            commandline = "";
+            sizestring = "SIZE " + width + " mm, " + height + " mm";
+            speedstring = "SPEED " + speed;
+            densitystring = "DENSITY " + density;
+            sensorstring = "";
+            // Sensor 0 selects a gap sensor and 1 a black line. Any other value leaves the line
+            // empty, so an empty command line is sent.
+            if (sensor == 0)
+            {
+                sensorstring = "GAP " + sensor_distance + " mm, " + sensor_offset + " mm";
+            }
+            else if (sensor == 1)
+            {
+                sensorstring = "BLINE " + sensor_distance + " mm, " + sensor_offset + " mm";
+            }
+
+            // Each command ends with a line feed. For example, setup(40, 30, 4, 8, 0, 2, 0) sends
+            // "SIZE 40 mm, 30 mm\nSPEED 4\nDENSITY 8\nGAP 2 mm, 0 mm\n".
+            commandline = sizestring + "\n" + speedstring + "\n" + densitystring + "\n" + sensorstring + "\n";
+            sendingbuffer = Encoding.UTF8.GetBytes(commandline);
+            Length = sendingbuffer.Length;
+
+            this._dataWriter.WriteBytes(sendingbuffer);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+        }
+        public async void printlabel(int quantity, int copy)
+        {
+            String commandline;
+            byte[] sendingbuffer;
+            int Length;
+            uint storeAsyncResult;
+            commandline = "PRINT " + quantity + ", " + copy + "\n";
+            sendingbuffer = Encoding.UTF8.GetBytes(commandline);
+            Length = sendingbuffer.Length;
+
+            this._dataWriter.WriteBytes(sendingbuffer);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+        }
+
+        public async void barcode(int x, int y, String type, int height, int human_readable, int rotation, int narrow, int wide, String stringinput)
+        {
+            String commandline;
+            String xyposition;
+            String typecode;
+            String heightstring;
+            String human_readablestring;
+            String rotationstring;
+            String narrowstring;
+            String widestring;
+            String contentstring;
+            byte[] sendingbuffer;
+            int Length;
+            uint storeAsyncResult;
+            commandline = "";
+            xyposition = x + "," + y;
+            // The type and content are put in double quotes, but quotes inside the text are not
+            // escaped, so a quote in the input ends the field early.
+            typecode = "\"" + type + "\"";
+            heightstring = "" + height + "";
+            human_readablestring = "" + human_readable + "";
+            rotationstring = "" + rotation + "";
+            narrowstring = "" + narrow + "";
+            widestring = "" + wide + "";
+            contentstring = "\"" + stringinput + "\"";
+            commandline = 
+                "BARCODE " 
+                + xyposition 
+                + " ," + typecode 
+                + " ," + heightstring 
+                + " ," + human_readablestring 
+                + " ," + rotationstring 
+                + " ," + narrowstring
+                + " ," + widestring
+                + " ," + contentstring
+                + "\n";
+            sendingbuffer = Encoding.UTF8.GetBytes(commandline);
+            Length = sendingbuffer.Length;
+
+            this._dataWriter.WriteBytes(sendingbuffer);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+        }
+
+        public async void printerfont(int x, int y, String size, int rotation, int x_multiplication, int y_multiplication, String stringinput)
+        {
+            String commandline;
+            String xyposition;
+            String sizestring;
+            String rotationstring;
+            String x_multiplicationstring;
+            String y_multiplicationstring;
+            String contentstring;
+            byte[] sendingbuffer;
+            int Length;
+            uint storeAsyncResult;
+            commandline = "";
+            xyposition = x + "," + y;
+            sizestring = "\"" + size + "\"";
+            rotationstring = "" + rotation + "";
+            x_multiplicationstring = "" + x_multiplication + "";
+            y_multiplicationstring = "" + y_multiplication + "";
+            // The text is quoted the same way as in barcode, with no escaping of embedded quotes.
+            contentstring = "\"" + stringinput + "\"";
+            commandline =
+                "TEXT "
+                + xyposition
+                + " ," + sizestring
+                + " ," + rotationstring
+                + " ," + x_multiplicationstring
+                + " ," + y_multiplicationstring
+                + " ," + contentstring
+                + "\n";
+            sendingbuffer = Encoding.UTF8.GetBytes(commandline);
+            Length = sendingbuffer.Length;
+
+            this._dataWriter.WriteBytes(sendingbuffer);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+        }
+        public async void formfeed()
+        {
+            String commandline;
+            byte[] sendingbuffer;
+            int Length;
+            uint storeAsyncResult;
+            commandline = "FORMFEED\n";
+            sendingbuffer = Encoding.UTF8.GetBytes(commandline);
+            Length = sendingbuffer.Length;
+
+            this._dataWriter.WriteBytes(sendingbuffer);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+        }
+
+        public async void nobackfeed()
+        {
+            String commandline;
+            byte[] sendingbuffer;
+            int Length;
+            uint storeAsyncResult;
+            commandline = "SET TEAR OFF\n";
+            sendingbuffer = Encoding.UTF8.GetBytes(commandline);
+            Length = sendingbuffer.Length;
+
+            this._dataWriter.WriteBytes(sendingbuffer);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+        }
+
+        public void about()
+        {
+            System.Windows.MessageBox.Show("The Version is V1.0");
+        }
+
+        public async void putbmp(int x, int y, String filename)
+        {
+            String commandline;
+            byte[] sendingbuffer;
+            int Length;
+            uint storeAsyncResult;
+            // The file name is sent inside quotes, for example putbmp(10, 20, "A.BMP") sends
+            // PUTBMP 10,20,"A.BMP" followed by a line feed.
+            commandline = "PUTBMP " + x + "," + y + ",\"" + filename + "\"\n";
+            sendingbuffer = Encoding.UTF8.GetBytes(commandline);
+            Length = sendingbuffer.Length;
+
+            this._dataWriter.WriteBytes(sendingbuffer);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+        }
+
+        public async void putpcx(int x, int y, String filename)
+        {
+            String commandline;
+            byte[] sendingbuffer;
+            int Length;
+            uint storeAsyncResult;
+            commandline = "PUTPCX " + x + "," + y + ",\"" + filename + "\"\n";
+            sendingbuffer = Encoding.UTF8.GetBytes(commandline);
+            Length = sendingbuffer.Length;
+
+            this._dataWriter.WriteBytes(sendingbuffer);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+        }
+
+        public async Task<string[]> filelist()
+        {
+            string commandline = "~!F\n";
+            int Length = commandline.Length;
+            // Holds at most 100 names, and DATA holds at most 1024 bytes, which matches the single
+            // LoadAsync(1024) read below.
+            string[] filelist = new string[100];
+            byte[] DATA = new byte[1024];
+            int i = 0, Fcount = 0;
+            byte[] sendingbuffer;
+            uint storeAsyncResult;
+            DataReader localDataReaderObject;
+            uint loadAsyncResult;
+            byte[] readingbuffer;
+            sendingbuffer = Encoding.UTF8.GetBytes(commandline);
+            this._dataWriter.WriteBytes(sendingbuffer);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+
+            System.Threading.Thread.Sleep(1500);
+            this._dataReader.InputStreamOptions = InputStreamOptions.Partial;
+
+            //Receive response message from peripheral device
+            localDataReaderObject = _dataReader;
+            // Only one read is made, so a listing that arrives in more than one chunk after the
+            // wait is cut short.
+            loadAsyncResult = await localDataReaderObject.LoadAsync(1024);
+            readingbuffer = new byte[localDataReaderObject.UnconsumedBufferLength];
+            localDataReaderObject.ReadBytes(readingbuffer);
+
+            //Manage the return data
+            for (int consumebuffer = 0; consumebuffer < readingbuffer.Length; consumebuffer++)
+            {
+                DATA[i] = readingbuffer[consumebuffer];
+                i++;
+                // A name is taken only when the bytes before the carriage return (13) are 66, 65,
+                // 83, so each accepted line ends in those three bytes. The checks look back up to
+                // three bytes, so a 13 within the first three bytes of the reply indexes before
+                // the start of the array and throws.
+                if ((readingbuffer[consumebuffer] == 13) && (readingbuffer[consumebuffer - 1] == 83) && (readingbuffer[consumebuffer - 2] == 65) && (readingbuffer[consumebuffer - 3] == 66))
+                {
+                    // Takes i - 1 bytes so the trailing 13 stored in DATA is left out, and Trim
+                    // strips spaces and any line feed carried over from the previous line.
+                    filelist[Fcount] = Encoding.UTF8.GetString(DATA, 0, i - 1).Trim();
+                    i = 0;
+                    Fcount++;
+                    // Clears DATA only up to the current read position, not the length of the
+                    // finished line; the next line is written again from index 0 because i is
+                    // reset.
+                    for (int j = 0; j <= consumebuffer; j++)
+                    {
+                        DATA[j] = 0x00;
+                    }
+                }
+
+                else if ((readingbuffer[consumebuffer] == 13) && (readingbuffer[consumebuffer - 1] != 83))
+                {
+                    for (int j = 0; j <= consumebuffer; j++)
+                    {
+                        DATA[j] = 0x00;
+                    }
+                    i = 0;
+
+                }
+                else if ((readingbuffer[consumebuffer] == 26))
+                {
+                    break;
+                }
+            }
+            // Copies only the names actually found, so the caller gets an empty array when no line
+            // matched.
+            string[] extractfilelist = new string[Fcount];
+            for (int k = 0; k <= Fcount - 1; k++)
+            {
+                extractfilelist[k] = filelist[k];
+            }
+
+            return extractfilelist;
+        }
+
+        public async Task<Byte> PrinterStatus()
+        {
+            byte[] PrinterStatues;
+            int Length;
+            uint storeAsyncResult;
+            DataReader localDataReaderObject;
+            uint loadAsyncResult;
+            byte[] readingbuffer;
+            byte Statues;
+            // Sends the three raw bytes as written, with no text encoding or line ending.
+            PrinterStatues = new byte[] { 0X1B, 0X21, 0X3F };
+            Length = PrinterStatues.Length;
+            this._dataWriter.WriteBytes(PrinterStatues);
+            storeAsyncResult = await this._dataWriter.StoreAsync();
+            // Blocks the calling thread for a fixed pause before reading. This wait is shorter
+            // than the 1500 ms used by the other reads.
+            System.Threading.Thread.Sleep(500);
+
+            this._dataReader.InputStreamOptions = InputStreamOptions.Partial;
+
+
+            localDataReaderObject = _dataReader;
+            loadAsyncResult = await localDataReaderObject.LoadAsync(1024);
+
+            readingbuffer = new byte[localDataReaderObject.UnconsumedBufferLength];
+            localDataReaderObject.ReadBytes(readingbuffer);
+            // Only the first reply byte is returned. An empty reply makes this index throw.
+            Statues = readingbuffer[0];
+            return Statues;
+        }
+
+    }
+}
