@@ -723,9 +723,8 @@ namespace bribeno
             byte[] buf = new byte[256];
             int msgLen = 0;
             string msgString = string.Empty;
-            // This sends the same command string as printername, so both methods return the same
-            // reply text.
-            string cmd = "~!T";
+            // "~!A" asks for the free memory.
+            string cmd = "~!A";
             byte[] cmdx = Encoding.ASCII.GetBytes(cmd);
             if (tempSocket.Connected)
             {
@@ -760,7 +759,7 @@ namespace bribeno
             byte[] buf = new byte[256];
             int msgLen = 0;
             string msgString = string.Empty;
-            string cmd = "~!T";
+            string cmd = "~!A";
             byte[] cmdx = Encoding.ASCII.GetBytes(cmd);
             if (tempSocket.Connected)
             {
