@@ -16,7 +16,7 @@ namespace wifitest
     public class MainActivity : Activity
     {
         Button button;
-        obrovio.wifi wf = new obrovio.wifi();
+        bribeno.wifi wf = new bribeno.wifi();
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -34,7 +34,7 @@ namespace wifitest
         }
         public String test()
         {
-            string printeraddr = "192.168.0.105";
+            string printeraddr = Environment.GetEnvironmentVariable("PRINTER_ADDRESS") ?? "192.168.0.105";
             wf.openport(printeraddr, 9100);
             // Printer setup commands must come before clearbuffer and the drawing calls, since
             // they define the label the image is laid out on.

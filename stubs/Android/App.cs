@@ -13,9 +13,15 @@ namespace Android.OS
     public class Bundle { }
 }
 
-namespace Android.Content { }
+namespace Android.Content
+{
+    public class Context { }
+}
 
-namespace Android.Util { }
+namespace Android.Util
+{
+    public static class Log { }
+}
 
 namespace Android.Runtime
 {
@@ -68,7 +74,7 @@ namespace Android.App
         public string Icon { get; set; }
     }
 
-    public class Activity
+    public class Activity : Content.Context
     {
         public readonly List<Views.View> Views = new List<Views.View>();
 
