@@ -11,6 +11,23 @@ namespace Foundation
         public ExportAttribute(string selector) { }
     }
 
+    [AttributeUsage(AttributeTargets.Class)]
+    public class RegisterAttribute : Attribute
+    {
+        public string Name { get; }
+        public RegisterAttribute(string name) { Name = name; }
+    }
+
+    [AttributeUsage(AttributeTargets.Property)]
+    public class OutletAttribute : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Method)]
+    public class ActionAttribute : Attribute
+    {
+        public string Selector { get; }
+        public ActionAttribute(string selector) { Selector = selector; }
+    }
+
     public class NSObject : IDisposable
     {
         public virtual void Dispose() { }

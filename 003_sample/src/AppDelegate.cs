@@ -1,0 +1,10 @@
+using Foundation;
+using UIKit;
+
+namespace sample
+{
+	[Register ("AppDelegate")]
+	public class AppDelegate : UIApplicationDelegate
+	{
+	}
+}
