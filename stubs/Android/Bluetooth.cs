@@ -11,14 +11,12 @@ namespace Android.Bluetooth
     {
         public static BluetoothAdapter DefaultAdapter { get; } = new BluetoothAdapter();
         public bool IsEnabled => Environment.GetEnvironmentVariable("BLUETOOTH_ENABLED") != "0";
-        public BluetoothDevice GetRemoteDevice(string address) => new BluetoothDevice(address);
+        public BluetoothDevice GetRemoteDevice(string address) => new BluetoothDevice();
         public bool CancelDiscovery() => true;
     }
 
     public class BluetoothDevice
     {
-        public string Address { get; }
-        public BluetoothDevice(string address) { Address = address; }
         public BluetoothSocket CreateRfcommSocketToServiceRecord(UUID uuid) => new BluetoothSocket();
         public BluetoothSocket CreateInsecureRfcommSocketToServiceRecord(UUID uuid) => new BluetoothSocket();
     }

@@ -39,8 +39,6 @@ namespace Printer
 
         public void stop() => listener.Stop();
 
-        public string text() { lock (this) return string.Join("\n", Lines); }
-
         void accept()
         {
             try
