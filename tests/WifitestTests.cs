@@ -21,9 +21,9 @@ public class WifitestTests
             "BARCODE 100,130,\"128\",50,1,0,3,2,\"123456\"", "PRINT 1, 1");
         Assert.Equal(1, p.Printed);
         p.stop();
-        // With no printer listening the click fails and the button keeps its text.
+        // With no printer listening the button shows the failure, and the app keeps running.
         app = Launcher.start(typeof(wifitest.MainActivity).Assembly);
-        Assert.Throws<SocketException>(() => Launcher.click(app, "button1"));
-        Assert.Equal("Hello World, Click Me!", ((Button)app.Views[0]).Text);
+        Launcher.click(app, "button1");
+        Assert.StartsWith(new SocketException((int)SocketError.ConnectionRefused).Message, ((Button)app.Views[0]).Text);
     }
 }

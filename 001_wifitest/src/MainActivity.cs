@@ -29,24 +29,32 @@ namespace wifitest
             button = FindViewById<Button>(Resource.Id.button1);
             // The label is printed synchronously on the UI thread, so the button stays
             // unresponsive until the printer exchange ends.
-            button.Click += (object b, EventArgs c) => { button.Text = test(); };
+            // A failed printer exchange shows its message on the button instead of "Success".
+            button.Click += (object b, EventArgs c) => { try { button.Text = test(); } catch (Exception e) { button.Text = e.Message; } };
 
         }
         public String test()
         {
             string printeraddr = Environment.GetEnvironmentVariable("PRINTER_ADDRESS") ?? "192.168.0.105";
             wf.openport(printeraddr, 9100);
-            // Printer setup commands must come before clearbuffer and the drawing calls, since
-            // they define the label the image is laid out on.
-            wf.sendcommand("SIZE 60 mm,35 mm\r\n");
-            wf.sendcommand("GAP 0 mm,0 mm\r\n");
-            wf.sendcommand("DIRECTION 1\r\n");
-            wf.clearbuffer();
-            wf.printerfont(100, 50, "3", 0, 1, 1, "TEST Word");
-            wf.barcode(100, 130, "128", 50, 1, 0, 3, 2, "123456");
-            wf.printlabel(1, 1);
-            // closeport gets the value 500, giving the printer time before the socket closes.
-            wf.closeport(500);
+            try
+            {
+                // Printer setup commands must come before clearbuffer and the drawing calls, since
+                // they define the label the image is laid out on.
+                wf.sendcommand("SIZE 60 mm,35 mm\r\n");
+                wf.sendcommand("GAP 0 mm,0 mm\r\n");
+                wf.sendcommand("DIRECTION 1\r\n");
+                wf.clearbuffer();
+                wf.printerfont(100, 50, "3", 0, 1, 1, "TEST Word");
+                wf.barcode(100, 130, "128", 50, 1, 0, 3, 2, "123456");
+                wf.printlabel(1, 1);
+            }
+            finally
+            {
+                // closeport gets the value 500, giving the printer time before the socket closes,
+                // also when a send fails.
+                wf.closeport(500);
+            }
             // "Success" is returned whenever no call throws.
             return "Success";
         }
