@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using Printer;
 using SkiaSharp;
 using Xunit;
@@ -35,6 +36,8 @@ public class ObrovioTests
         Environment.SetEnvironmentVariable("BLUETOOTH_ENABLED", null);
         p.stop();
         Assert.Equal("-1", bt.openport(address));
+        // Closing a port that no open got as far as creating fails the same way.
+        Assert.Equal("-1", new obrovio.bluetooth().closeport(10));
     }
 
     [Fact]
@@ -73,9 +76,13 @@ public class ObrovioTests
         byte[] image = { 0x0A, 0x05, 0x01, 0x0D, 0x0A, 0xFF };
         foreach (string name in new[] { "LOGO.PCX", "LOGO.BMP", "FONT.TTF" }) File.WriteAllBytes(Path.Combine(sdcard, "Download", name), image);
         File.WriteAllText(Path.Combine(sdcard, "Download", "job.txt"), "CLS\r\nPRINT 1\r\n");
+        File.WriteAllBytes(Path.Combine(sdcard, "Download", "empty.txt"), new byte[0]);
         var p = new PrinterStandIn(0);
         var bt = open(p);
         Assert.Equal("1", bt.sendfile("job.txt"));
+        var empty = Task.Run(() => bt.sendfile("empty.txt"));
+        Assert.True(empty.Wait(5000), "sendfile of an empty file never returned");
+        Assert.Equal("1", empty.Result);
         Assert.Equal("1", bt.downloadpcx("LOGO.PCX"));
         Assert.Equal("1", bt.downloadbmp("LOGO.BMP"));
         Assert.Equal("1", bt.downloadttf("FONT.TTF"));
@@ -117,7 +124,10 @@ public class ObrovioTests
         var p = new PrinterStandIn(0) { Status = 0x0C, Codepage = "850" };
         p.Files["A.BAS"] = new byte[24];
         var bt = open(p);
-        Assert.StartsWith(p.Name + "\r\n\0", bt.printername());
+        // The read ends with the reply; it does not wait for more.
+        var name = Task.Run(() => bt.printername());
+        Assert.True(name.Wait(5000), "printername never returned");
+        Assert.StartsWith(p.Name + "\r\n\0", name.Result);
         Assert.StartsWith(p.Name + "\r\n\0", bt.printername(300));
         string free = (PrinterStandIn.Capacity - 24) + "\r\n\0";
         Assert.StartsWith(free, bt.printermemory());

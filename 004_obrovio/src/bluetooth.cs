@@ -120,6 +120,7 @@ namespace obrovio
 			}
 			catch(IOException ex)
 			{
+				btSocket.Close();
 				return "-1";
 			}
 		}
@@ -163,6 +164,7 @@ namespace obrovio
 			}
 			catch(IOException ex)
 			{
+				btSocket.Close();
 				return "-1";
 			}
 		}
@@ -174,7 +176,7 @@ namespace obrovio
 		public String closeport ()
 		{
 			Thread.Sleep (1500);
-			if (btSocket.IsConnected)
+			if (btSocket != null && btSocket.IsConnected)
 			{
 				try
 				{
@@ -204,7 +206,7 @@ namespace obrovio
 		public String closeport (int delay)
 		{
 			Thread.Sleep (delay);
-			if (btSocket.IsConnected)
+			if (btSocket != null && btSocket.IsConnected)
 			{
 				try
 				{
@@ -258,7 +260,7 @@ namespace obrovio
 			{
 				msgBuffer = System.Text.Encoding.GetEncoding(950).GetBytes(message);
 			}
-			catch (UnsupportedEncodingException ex)
+			catch (System.NotSupportedException ex)
 			{
 				return "-1";
 			}
@@ -546,10 +548,9 @@ namespace obrovio
 				Thread.Sleep(1000);
 				while(true){
 					try{
-						// Reads repeatedly into readBuf until Read returns zero or less; the empty
-						// loop body means only the side effect on readBuf matters.
-						while ((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0){
-						}
+						// One read takes the reply that arrived during the wait; a second read would
+						// block, as the stream waits for more data.
+						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
 						return_id = "-1"; 
@@ -582,12 +583,13 @@ namespace obrovio
 				byte[] send_filebuffer =new  byte[read_file.Available()];
 				int[] unsigned_filebuffer =new  int[send_filebuffer.Length];
 				// Read fills the buffer from the start on each pass and the loop ends when Read
-				// returns -1 at end of file.
-				while ((read_file.Read(send_filebuffer)) != (-1))
+				// returns -1 at end of file, or 0 for an empty file. The file is closed before the
+				// write, so a failed write does not leave it open.
+				while ((read_file.Read(send_filebuffer)) > 0)
 				{
 				}
-				OutStream.Write(send_filebuffer, 0, send_filebuffer.Length);
 				read_file.Close();
+				OutStream.Write(send_filebuffer, 0, send_filebuffer.Length);
 			}
 			catch (System.Exception ex)
 			{
@@ -614,13 +616,13 @@ namespace obrovio
 				// matches exactly the number of data bytes written next.
 				string download = "DOWNLOAD F,\"" + filename + "\"," + send_filebuffer.Length + "," ;
 				byte[] msgBuffer =System.Text.Encoding.Default.GetBytes(download);
-				while ((read_file.Read(send_filebuffer)) != (-1)){
+				while ((read_file.Read(send_filebuffer)) > 0){
 				}
+				read_file.Close();
 				// The header must go out before the data, as the printer reads the count from it
 				// to know how many following bytes belong to the file.
 				OutStream.Write(msgBuffer, 0, msgBuffer.Length);
 				OutStream.Write(send_filebuffer, 0, send_filebuffer.Length);
-				read_file.Close();
 			}
 			catch (System.Exception ex){
 				return "-1";
@@ -645,12 +647,12 @@ namespace obrovio
 				// its 3000 bytes.
 				string download = "DOWNLOAD F,\"" + filename + "\"," + send_filebuffer.Length + ",";
 				byte[] msgBuffer =System.Text.Encoding.Default.GetBytes(download);
-				while((read_file.Read(send_filebuffer)) != (-1))
+				while((read_file.Read(send_filebuffer)) > 0)
 				{
 				}
+				read_file.Close();
 				OutStream.Write(msgBuffer, 0, msgBuffer.Length);
 				OutStream.Write(send_filebuffer, 0,send_filebuffer.Length);
-				read_file.Close();
 			}
 			catch (System.Exception ex){
 				return "-1";
@@ -673,12 +675,12 @@ namespace obrovio
 				int[] unsigned_filebuffer = new int[send_filebuffer.Length];
 				string download = "DOWNLOAD F,\"" + filename + "\"," + send_filebuffer.Length + "," ;
 				byte[] msgBuffer =System.Text.Encoding.Default.GetBytes(download);
-				while((read_file.Read(send_filebuffer)) != (-1))
+				while((read_file.Read(send_filebuffer)) > 0)
 				{
 				}
+				read_file.Close();
 				OutStream.Write(msgBuffer, 0, msgBuffer.Length);
 				OutStream.Write(send_filebuffer, 0, send_filebuffer.Length);
-				read_file.Close();
 			}
 			catch (System.Exception ex)
 			{
@@ -914,8 +916,7 @@ namespace obrovio
 				Thread.Sleep(delay);
 				while(true){
 					try{
-						while ((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0){
-						}
+						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
 						return_id = "-1"; 
@@ -956,8 +957,7 @@ namespace obrovio
 				Thread.Sleep(1000);
 				while(true){
 					try{
-						while ((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0){
-						}
+						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
 						return_memory = "-1"; 
@@ -997,8 +997,7 @@ namespace obrovio
 				Thread.Sleep(delay);
 				while(true){
 					try{
-						while ((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0){
-						}
+						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
 						return_memory = "-1"; 
@@ -1039,8 +1038,7 @@ namespace obrovio
 				Thread.Sleep(1000);
 				while(true){
 					try{
-						while ((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0){
-						}
+						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
 						return_memory = "-1"; 
@@ -1080,8 +1078,7 @@ namespace obrovio
 				Thread.Sleep(delay);
 				while(true){
 					try{
-						while ((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0){
-						}
+						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
 						return_memory = "-1"; 
@@ -1122,8 +1119,7 @@ namespace obrovio
 				Thread.Sleep(1000);
 				while(true){
 					try{
-						while ((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0){
-						}
+						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
 						return_codepage = "-1"; 
@@ -1163,8 +1159,7 @@ namespace obrovio
 				Thread.Sleep(delay);
 				while(true){
 					try{
-						while ((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0){
-						}
+						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
 						return_codepage = "-1"; 
@@ -1205,8 +1200,7 @@ namespace obrovio
 				Thread.Sleep(1000);
 				while(true){
 					try{
-						while ((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0){
-						}
+						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
 						return_file = "-1"; 
@@ -1246,8 +1240,7 @@ namespace obrovio
 				Thread.Sleep(delay);
 				while(true){
 					try{
-						while ((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0){
-						}
+						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
 						return_file = "-1"; 
@@ -1305,8 +1298,7 @@ namespace obrovio
 				Thread.Sleep(1000);
 				while(true){
 					try{
-						while ((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0){
-						}
+						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
 						return_status = "-1"; 
@@ -1407,8 +1399,7 @@ namespace obrovio
 				Thread.Sleep(delay);
 				while(true){
 					try{
-						while ((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0){
-						}
+						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
 						return_status = "-1"; 
@@ -1505,8 +1496,7 @@ namespace obrovio
 				Thread.Sleep(1000);
 				while(true){
 					try{
-						while ((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0){
-						}
+						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
 						return_query = "-1"; 
@@ -1602,8 +1592,7 @@ namespace obrovio
 				Thread.Sleep(delay);
 				while(true){
 					try{
-						while ((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0){
-						}
+						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
 						return_query = "-1"; 
@@ -1718,9 +1707,7 @@ namespace obrovio
 					{
 						try
 						{
-							while((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0)
-							{
-							}
+							bytes = InStream.Read(readBuf, begin, buffer.Length);
 						}
 						catch (IOException ex)
 						{
@@ -1873,9 +1860,7 @@ namespace obrovio
 					{
 						try
 						{
-							while((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0)
-							{
-							}
+							bytes = InStream.Read(readBuf, begin, buffer.Length);
 						}
 						catch (IOException ex)
 						{
@@ -2018,9 +2003,7 @@ namespace obrovio
 					{
 						try
 						{
-							while((bytes = InStream.Read(readBuf, begin, buffer.Length)) > 0)
-							{
-							}
+							bytes = InStream.Read(readBuf, begin, buffer.Length);
 						}
 						catch (IOException ex)
 						{

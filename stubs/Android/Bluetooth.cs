@@ -37,7 +37,7 @@ namespace Android.Bluetooth
 
         public void Close() => link?.Close();
 
-        // Link failures surface as Java.IO.IOException, and a read returns 0 when nothing has arrived.
+        // Link failures surface as Java.IO.IOException, and a read waits until data arrives, as on a device.
         class LinkStream : Stream
         {
             readonly TcpClient link;
@@ -53,7 +53,7 @@ namespace Android.Bluetooth
 
             public override int Read(byte[] buffer, int offset, int count)
             {
-                try { return link.Available > 0 ? link.GetStream().Read(buffer, offset, count) : 0; }
+                try { return link.GetStream().Read(buffer, offset, count); }
                 catch (System.Exception e) when (e is IOException || e is ObjectDisposedException || e is InvalidOperationException) { throw new Java.IO.IOException(e.Message); }
             }
 
