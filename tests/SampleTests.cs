@@ -20,7 +20,7 @@ public class SampleTests
         Rig.waitFor(() => console.ToString().Contains("label1: <[1,\"Connected\",\"hello\"]>\n"));
         Assert.StartsWith("label1: Label\nlabel1: 0\n", console.ToString());
         UIApplication.fire(app, "UIButton3_TouchUpInside:");
-        Rig.waitFor(() => console.ToString().Contains("label1: 6\n") && console.ToString().Contains("label1: <[1,\"Sent\",\"") && console.ToString().Contains("\n\"01\"\n"));
+        Rig.waitFor(() => console.ToString().Contains("label1: 6\n") && console.ToString().Contains("label1: <[1,\"Sent\",\"") && console.ToString().Contains("\n\"1\"\n"));
         server.stop();
         // With the service gone the publish callback shows the failure.
         app = UIApplication.start(typeof(sample.ViewController).Assembly);

@@ -36,7 +36,7 @@ namespace sample
 			// set the label to bracketed text, so the label then shows 6.
 			Int64.TryParse(label1.Text, out messageCount);
 			label1.Text = "" + (messageCount + 6);
-			pn.Publish ("hello", new PubnubMessage("" + messageCount + 1), new tscCallback(s => {label1.Text = "<" + s + ">";}));
+			pn.Publish ("hello", new PubnubMessage("" + (messageCount + 1)), new tscCallback(s => {label1.Text = "<" + s + ">";}));
 		}
 		
 		#endregion
