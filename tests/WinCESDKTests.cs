@@ -169,6 +169,9 @@ public class WinCESDKTests
         label(wifi);
         Rig.waitForLines(p, labelLines);
         Assert.Equal(6, p.Printed);
+        // Continuous stock (sensor 3) is a gap of 0 mm.
+        wifi.setup(60, 35, 4, 8, 3, 2, 0);
+        Rig.waitForLines(p, "GAP 0 mm, 0 mm");
         encodings(wifi, p);
         wifi.closeport();
     }

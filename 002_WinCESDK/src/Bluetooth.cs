@@ -20,9 +20,9 @@ namespace WinCESDK
         // open communication port
         public int openport(string comport, int rate)
         {
-            // Each call replaces StreamOut with a new port object and never closes the previous
-            // one. Close the old port before opening again with a different name, or the earlier
-            // handle stays open.
+            // Each call closes a port left open by an earlier call and replaces StreamOut with a
+            // new port object.
+            if (this.StreamOut.IsOpen) this.StreamOut.Close();
             this.StreamOut = new System.IO.Ports.SerialPort(comport, rate, parity: Parity.None, 8, StopBits.One);
             try
             {
@@ -44,6 +44,7 @@ namespace WinCESDK
         public int openport(string comport)
         {
             // This opens at a fixed 9600 baud with 8 data bits, no parity and 1 stop bit.
+            if (this.StreamOut.IsOpen) this.StreamOut.Close();
             this.StreamOut = new System.IO.Ports.SerialPort(comport, 9600, parity: Parity.None, 8, StopBits.One);
             try
             {
@@ -61,6 +62,7 @@ namespace WinCESDK
         // open communication port, then wait for the given delay
         public int openport_delay(string comport, int delay)
         {
+            if (this.StreamOut.IsOpen) this.StreamOut.Close();
             this.StreamOut = new System.IO.Ports.SerialPort(comport, 9600, parity: Parity.None, 8, StopBits.One);
             try
             {
@@ -584,13 +586,12 @@ namespace WinCESDK
 
             try
             {
-                // A failed write is swallowed, so the method still waits and reads. It then
-                // returns 0 as if the printer had answered with a zero status.
+                // A failed write reaches the caller as an exception, as in the command methods.
                 this.StreamOut.Write(PrnCheckSt, 0x0, WriteCount);
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             // A fixed 500 ms wait stands in for a handshake. A reply slower than this is treated
@@ -628,13 +629,12 @@ namespace WinCESDK
 
             try
             {
-                // Write failures are ignored here, and the method then returns whatever was
-                // already waiting in the receive buffer.
+                // A failed write reaches the caller as an exception.
                 this.StreamOut.Write(StatusCommand, 0x0, WriteCount);
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             // The reply is whatever arrived within 500 ms. The overload that takes a delay lets
@@ -675,7 +675,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             // The reply is only what arrived within the given delay, and a shorter delay risks a
@@ -713,7 +713,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(500);
@@ -749,7 +749,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             // A delay shorter than the printer's response time gives 0, as though no status had
@@ -788,7 +788,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(500);
@@ -821,7 +821,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(delay);
@@ -854,7 +854,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(500);
@@ -889,7 +889,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(delay);
@@ -926,7 +926,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(500);
@@ -962,7 +962,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(delay);
@@ -997,7 +997,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(500);
@@ -1031,7 +1031,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(delay);
@@ -1065,7 +1065,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(500);
@@ -1099,7 +1099,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(delay);
@@ -1133,7 +1133,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(500);
@@ -1167,7 +1167,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(delay);
@@ -1201,7 +1201,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(500);
@@ -1235,7 +1235,7 @@ namespace WinCESDK
             }
             catch (Exception e)
             {
-
+                throw e;
             }
 
             System.Threading.Thread.Sleep(delay);

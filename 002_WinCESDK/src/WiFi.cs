@@ -10,7 +10,7 @@ namespace WinCESDK
 {
     /// <summary>
     /// Each instance holds one socket, and every method sends over it, so an openport overload must
-    /// run first. A second openport replaces the socket without closing the old one.
+    /// run first. A second openport closes the old socket before it replaces it.
     /// </summary>
     public class WiFi
     {
@@ -46,6 +46,7 @@ namespace WinCESDK
         /// <param name="portnumber">印表機Wi-Fi的預設Port Number 為9100 </param>
         public int openport(string ipaddress, int portnumber)
         {
+            if (client != null) client.Close();
             client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
             IPEndPoint remoteEP = new IPEndPoint(IPAddress.Parse(ipaddress), portnumber);
@@ -58,12 +59,14 @@ namespace WinCESDK
             }
             catch (Exception ex)
             {
+                client.Close();
                 return 0;
             }
             return 1;
         }
         public int openport(string ipaddress, int portnumber, int delay)
         {
+            if (client != null) client.Close();
             client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
             IPEndPoint remoteEP = new IPEndPoint(IPAddress.Parse(ipaddress), portnumber);
@@ -75,6 +78,7 @@ namespace WinCESDK
             }
             catch (Exception ex)
             {
+                client.Close();
                 return 0;
             }
             // The pause runs only after a successful connect. It gives the printer time before the
@@ -90,6 +94,7 @@ namespace WinCESDK
         public int openportAsyn(string ipaddress, int portnumber)
         {
             // Create a TCP/IP socket.
+            if (client != null) client.Close();
             client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
             // Connect to the remote endpoint.
@@ -103,6 +108,7 @@ namespace WinCESDK
         }
         public int openportAsyn(string ipaddress, int portnumber,int delay)
         {
+            if (client != null) client.Close();
             client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
             // Connect to the remote endpoint.
@@ -200,8 +206,8 @@ namespace WinCESDK
             tmpString_Three = "DENSITY " + density;
 
             tmpString_Four = "";
-            // Only 0 and 1 emit a sensor line. Any other value, including 3 for continuous stock,
-            // leaves tmpString_Four empty, and an empty line is sent in its place.
+            // 0 and 1 emit a gap or black-mark line, and 3 (continuous stock) a gap of 0 mm. Any
+            // other value leaves tmpString_Four empty, and an empty line is sent in its place.
             if (sensor == 0)
             {
                 tmpString_Four = "GAP " + sensor_distance + " mm, " + sensor_offset + " mm";
@@ -209,6 +215,10 @@ namespace WinCESDK
             else if (sensor == 1)
             {
                 tmpString_Four = "BLINE " + sensor_distance + " mm, " + sensor_offset + " mm";
+            }
+            else if (sensor == 3)
+            {
+                tmpString_Four = "GAP 0 mm, 0 mm";
             }
 
             // Example: setup(100, 50, 4, 8, 0, 3, 0) sends "SIZE 100 mm, 50 mm\nSPEED 4\nDENSITY
@@ -1216,8 +1226,7 @@ namespace WinCESDK
         /// <returns></returns>
         public string Printer_Codepage()
         {
-            // Sends ~!I. Unlike the queries above, a failed send is ignored here, so the method
-            // still waits and then returns whatever is buffered, often an all-'\0' string.
+            // Sends ~!I. As in the queries above, a failed send reaches the caller as an exception.
             byte[] Command = new byte[3] { 0x7E, 0x21, 0x49 };
             byte[] recived = new byte[1024];
             int bytecount = Command.Length;
@@ -1227,10 +1236,8 @@ namespace WinCESDK
             }
             catch
             {
-
+                throw;
             }
-            // The wait runs even when the send failed, so this call takes about one second
-            // regardless.
             Thread.Sleep(1000);
             bytecount = client.Available;
 
@@ -1261,7 +1268,7 @@ namespace WinCESDK
             }
             catch
             {
-
+                throw;
             }
             Thread.Sleep(delay);
             bytecount = client.Available;
@@ -1283,7 +1290,7 @@ namespace WinCESDK
         /// <returns></returns>
         public string Printer_Name()
         {
-            // Sends ~!T. Send errors are ignored as in Printer_Codepage. The example reply above
+            // Sends ~!T. Send errors reach the caller as in Printer_Codepage. The example reply above
             // has nothing after "Printer Model :" when no name is set.
             byte[] Command = new byte[3] { 0x7E, 0x21, 0x54 };
             byte[] recived = new byte[1024];
@@ -1294,7 +1301,7 @@ namespace WinCESDK
             }
             catch
             {
-
+                throw;
             }
             Thread.Sleep(1000);
             bytecount = client.Available;
@@ -1327,7 +1334,7 @@ namespace WinCESDK
             }
             catch
             {
-
+                throw;
             }
             // The caller's delay replaces the fixed one-second wait. The reply must be complete by
             // then, because only one Receive is made.
