@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using Printer;
 using Xunit;
 
@@ -87,6 +89,16 @@ public class BribenoTests
         Assert.Equal(p.Serial + "\r\n", wifi.printerserial());
         Assert.Equal(p.Serial + "\r\n", wifi.printerserial(300));
         wifi.closeport();
+        // A printer that closes the connection after its reply ends the read with that reply.
+        var closing = new TcpListener(IPAddress.Loopback, 0);
+        closing.Start();
+        Task.Run(() => { using var s = closing.AcceptSocket(); s.Receive(new byte[16]); s.Send(Encoding.ASCII.GetBytes("X\r\n")); });
+        wifi.openport("127.0.0.1", ((IPEndPoint)closing.LocalEndpoint).Port);
+        var name = Task.Run(() => wifi.printername());
+        Assert.True(name.Wait(5000), "printername never returned");
+        Assert.Equal("X\r\n", name.Result);
+        wifi.closeport();
+        closing.Stop();
     }
 
     [Fact]
@@ -96,6 +108,9 @@ public class BribenoTests
         Assert.Equal("-1", bt.sendcommand("CLS"));
         Assert.Equal("-1", bt.printername());
         var p = printer(0x04);
+        Environment.SetEnvironmentVariable("ACCESSORY_CONNECTED", "0");
+        Assert.Equal("-1", bt.openport("00:11:22:33:44:55"));
+        Environment.SetEnvironmentVariable("ACCESSORY_CONNECTED", null);
         p.Files["DEMO.BAS"] = new byte[10];
         Assert.Equal("1", bt.openport("00:11:22:33:44:55"));
         Assert.Equal("1", bt.sendcommand("DIRECTION 1"));
@@ -115,6 +130,12 @@ public class BribenoTests
         Assert.Equal("4", bt.printerstatus());
         p.Status = 0x06;
         Assert.Equal("unknown", bt.printerstatus());
+        Assert.Equal("unknown", bt.printerstatus(100));
+        // A printer that does not answer within the wait leaves the zeroed reply; the read does not block.
+        p.ReplyDelay = 10000;
+        var late = Task.Run(() => bt.printerstatus(100));
+        Assert.True(late.Wait(5000), "printerstatus waited for the reply");
+        Assert.Equal("0", late.Result);
         Assert.Equal("1", bt.closeport(100));
         Assert.Equal("-1", bt.printerstatus(100));
     }
@@ -122,8 +143,8 @@ public class BribenoTests
     static BRIBENO.Bluetooth winrt(PrinterStandIn p)
     {
         var bt = new BRIBENO.Bluetooth();
-        bt.openport("00:11:22:33:44:55");
-        Rig.waitFor(() => bt._dataWriter != null);
+        // Not awaited: the commands that follow wait for the connection.
+        _ = bt.openport("00:11:22:33:44:55");
         return bt;
     }
 
@@ -131,6 +152,7 @@ public class BribenoTests
     public void windows_runtime_bluetooth()
     {
         var p = printer(0x02);
+        p.Files[""] = new byte[0];
         p.Files["DEMO.BAS"] = new byte[10];
         p.Files["LOGO.BMP"] = new byte[10];
         var bt = winrt(p);
@@ -151,9 +173,11 @@ public class BribenoTests
         Assert.Equal("The Version is V1.0", console.ToString().Trim());
         bt.closeport();
         p.stop();
-        // No printer: the connect fails inside openport, which leaves the shared socket null.
-        new BRIBENO.Bluetooth().openport("00:11:22:33:44:55");
-        Rig.waitFor(() => BRIBENO.Bluetooth.socket == null);
+        // No printer: openport fails and leaves the shared socket null; closing it then does nothing.
+        bt = new BRIBENO.Bluetooth();
+        Assert.ThrowsAny<Exception>(() => bt.openport("00:11:22:33:44:55").GetAwaiter().GetResult());
+        Assert.Null(BRIBENO.Bluetooth.socket);
+        bt.closeport();
     }
 
     [Fact]
@@ -164,7 +188,6 @@ public class BribenoTests
         var eth = new BRIBENO.Ethernet();
         eth.clearbuffer();
         eth.openport("127.0.0.1", p.Port);
-        Rig.waitFor(() => BRIBENO.Ethernet.client.Connected);
         eth.sendcommand("DIRECTION 1\n");
         eth.sendcommand(Encoding.ASCII.GetBytes("REFERENCE 0,0\n"));
         foreach (Action send in new Action[] { () => eth.setup(60, 35, 4, 8, 1, 2, 1), eth.clearbuffer,
@@ -176,9 +199,16 @@ public class BribenoTests
         }
         Rig.waitForLines(p, spacedLabel);
         Rig.waitForLines(p, "DIRECTION 1", "REFERENCE 0,0", "PUTBMP 10,20,\"LOGO.BMP\"", "PUTPCX 30,40,\"LOGO.PCX\"");
-        Assert.StartsWith(p.Name + "\r\n\0", Encoding.ASCII.GetString(eth.sendcommandandfeedback("~!T").Result));
-        Assert.StartsWith("437\r\n\0", Encoding.ASCII.GetString(eth.sendcommandandfeedback(Encoding.ASCII.GetBytes("~!I")).Result));
+        Assert.Equal(p.Name + "\r\n", Encoding.ASCII.GetString(eth.sendcommandandfeedback("~!T").Result));
+        Assert.Equal("437\r\n", Encoding.ASCII.GetString(eth.sendcommandandfeedback(Encoding.ASCII.GetBytes("~!I")).Result));
         Assert.Equal(new[] { "DEMO.BAS" }, eth.filelist().Result);
+        Assert.Equal(0x10, eth.PrinterStatus().Result);
+        // A reply slower than the fixed wait is still read; one slower than the wait after it is
+        // read by the next query, which does not fail on the busy receive.
+        p.ReplyDelay = 800;
+        Assert.Equal(0x10, eth.PrinterStatus().Result);
+        p.ReplyDelay = 2000;
+        Assert.Equal(0, eth.PrinterStatus().Result);
         Assert.Equal(0x10, eth.PrinterStatus().Result);
         eth.closeport();
     }

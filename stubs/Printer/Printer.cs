@@ -25,6 +25,7 @@ namespace Printer
         public string Name = "LABEL PRINTER STAND-IN";
         public string Serial = "STANDIN0001";
         public string Codepage = "437";
+        public int ReplyDelay;              // ms the printer takes to answer a query
         public readonly int Port;
         double labelMm, gapMm, mileageMm;
         readonly TcpListener listener;
@@ -123,7 +124,7 @@ namespace Printer
                 mileageMm += labels * (labelMm + gapMm);
                 Console.WriteLine("printed " + labels + " label(s), " + Printed + " in all");
             }
-            else if (cmd.Trim() == "OUT _SERIAL$") s.Send(Encoding.ASCII.GetBytes(Serial + "\r\n"));
+            else if (cmd.Trim() == "OUT _SERIAL$") answer(s, Encoding.ASCII.GetBytes(Serial + "\r\n"));
             return true;
         }
 
@@ -135,7 +136,7 @@ namespace Printer
             if (lead == 0x1B)
             {
                 log("ESC !" + q);
-                if (q == '?') { s.Send(new byte[] { Status }); return; }
+                if (q == '?') { answer(s, new byte[] { Status }); return; }
                 if (q == 'S') reply = "\x02" + FullStatus + "\x03\r\n";
                 if (q == 'R') return;
             }
@@ -148,7 +149,13 @@ namespace Printer
                 if (q == 'I') reply = Codepage + "\r\n";
                 if (q == 'F') reply = string.Concat(Files.Keys.Select(f => f + "\r\n")) + "\x1A";
             }
-            if (reply != null) s.Send(Encoding.ASCII.GetBytes(reply));
+            if (reply != null) answer(s, Encoding.ASCII.GetBytes(reply));
+        }
+
+        void answer(Socket s, byte[] reply)
+        {
+            if (ReplyDelay == 0) s.Send(reply);
+            else System.Threading.Tasks.Task.Delay(ReplyDelay).ContinueWith(_ => { try { s.Send(reply); } catch (Exception) { } });
         }
 
         void log(string cmd)

@@ -44,12 +44,16 @@ namespace Windows.Storage.Streams
         public uint MeasureString(string value) => (uint)System.Text.Encoding.UTF8.GetByteCount(value);
         public void WriteBytes(byte[] value) => buffer.AddRange(value);
 
+        Task<uint> storing = Task.FromResult(0u);
+
+        // As on a device, the bytes go out in the background and a second store while one is
+        // still running is refused.
         public Task<uint> StoreAsync()
         {
+            if (!storing.IsCompleted) throw new InvalidOperationException("A method was called at an unexpected time.");
             byte[] bytes = buffer.ToArray();
             buffer.Clear();
-            stream.Write(bytes, 0, bytes.Length);
-            return Task.FromResult((uint)bytes.Length);
+            return storing = Task.Run(() => { stream.Write(bytes, 0, bytes.Length); return (uint)bytes.Length; });
         }
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for ExternalAccessory (no iOS device here): one connected accessory speaking
-// "com.issc.datapath", whose session streams are a TCP link to the printer stand-in.
+// "com.issc.datapath" (none when the setting ACCESSORY_CONNECTED is "0"), whose session streams
+// are a TCP link to the printer stand-in.
 using System.Net.Sockets;
 using Foundation;
 
@@ -13,7 +14,8 @@ namespace ExternalAccessory
     public class EAAccessoryManager : NSObject
     {
         public static EAAccessoryManager SharedAccessoryManager { get; } = new EAAccessoryManager();
-        public EAAccessory[] ConnectedAccessories { get; } = { new EAAccessory() };
+        public EAAccessory[] ConnectedAccessories =>
+            System.Environment.GetEnvironmentVariable("ACCESSORY_CONNECTED") == "0" ? new EAAccessory[0] : new[] { new EAAccessory() };
     }
 
     public class EASession : NSObject
@@ -24,6 +26,7 @@ namespace ExternalAccessory
 
         public EASession(EAAccessory accessory, string protocol)
         {
+            if (accessory == null) throw new System.ArgumentNullException(nameof(accessory));
             link = PrinterEndpoint.connect();
             InputStream = new NSInputStream(link);
             OutputStream = new NSOutputStream(link.GetStream());

@@ -73,17 +73,21 @@ namespace Foundation
         readonly System.Net.Sockets.Socket socket;
         public NSInputStream(System.Net.Sockets.TcpClient link) : base(link.GetStream()) { socket = link.Client; }
 
-        // Reads what has arrived; 0 when nothing is waiting.
-        public nint Read(byte[] buffer, uint len) => socket.Available > 0 ? stream.Read(buffer, 0, (int)len) : 0;
+        public bool HasBytesAvailable() => socket.Available > 0;
+
+        // Waits until some bytes have arrived, as on a device.
+        public nint Read(byte[] buffer, uint len) => stream.Read(buffer, 0, (int)len);
     }
 
     public class NSOutputStream : NSStream
     {
         public NSOutputStream(Stream stream) : base(stream) { }
 
+        // -1 when the link fails, as on a device.
         public nint Write(byte[] buffer, uint len)
         {
-            stream.Write(buffer, 0, (int)len);
+            try { stream.Write(buffer, 0, (int)len); }
+            catch (System.Exception e) when (e is IOException || e is ObjectDisposedException) { return -1; }
             return (nint)len;
         }
     }

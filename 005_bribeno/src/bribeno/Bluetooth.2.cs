@@ -18,13 +18,20 @@ namespace BRIBENO
         public DataWriter _dataWriter;
         public DataReader _dataReader;
         public static byte[] promptstring = new byte[100];
+        /// <summary>
+        /// Held by openport while it connects and by each store, so commands wait for the
+        /// connection and go out one at a time, in call order: a DataWriter takes one store at a
+        /// time.
+        /// </summary>
+        private readonly System.Threading.SemaphoreSlim sending = new System.Threading.SemaphoreSlim(1);
 
         /// <summary>
-        /// async void, so callers cannot await the connection. A command sent straight after this
-        /// may find _dataWriter not yet set.
+        /// Commands sent straight after this wait until the connection is made. A failed connect
+        /// faults the returned task.
         /// </summary>
-        public async void openport(String macaddress)
+        public async Task openport(String macaddress)
         {
+            await sending.WaitAsync();
             if (socket != null)
             {
                 socket.Dispose();
@@ -40,20 +47,47 @@ namespace BRIBENO
             }
             catch (Exception)
             {
-                // After a failed connect the socket field is null, so closeport and a later
-                // openport depend on that state.
+                // After a failed connect the socket field is null, and no reader or writer of an
+                // earlier connection is left to send on.
                 socket.Dispose();
                 socket = null;
+                this._dataReader = null;
+                this._dataWriter = null;
+                throw;
+            }
+            finally
+            {
+                sending.Release();
             }
         }
         public void closeport()
         {
-            // Throws if the last openport failed, because socket is then null.
-            socket.Dispose();
+            // Does nothing when the last openport failed, because socket is then null.
+            if (socket != null)
+                socket.Dispose();
+        }
+        /// <summary>
+        /// Writes the bytes and stores them once openport has finished and earlier stores are
+        /// done. Nothing is sent when no connection was made.
+        /// </summary>
+        private async Task<uint> store(byte[] sendingbuffer)
+        {
+            await sending.WaitAsync();
+            try
+            {
+                if (this._dataWriter == null)
+                    return 0;
+                this._dataWriter.WriteBytes(sendingbuffer);
+                return await this._dataWriter.StoreAsync();
+            }
+            finally
+            {
+                sending.Release();
+            }
         }
         /// <summary>
         /// Each send is async void, so calls made one after another are not awaited and a failure
-        /// cannot reach the caller.
+        /// cannot reach the caller. They are stored in call order.
         /// </summary>
         public async void sendcommand(String message)
         {
@@ -63,10 +97,9 @@ namespace BRIBENO
             sendingbuffer = Encoding.UTF8.GetBytes(message);
             Length = sendingbuffer.Length;
             // Note that MeasureString only measures the text; the bytes actually sent come from
-            // the UTF8 encoding above.
-            UInt32 MessageLength = this._dataWriter.MeasureString(message);
-            this._dataWriter.WriteBytes(sendingbuffer);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            // the UTF8 encoding above. There is no writer yet while openport is still connecting.
+            UInt32 MessageLength = this._dataWriter?.MeasureString(message) ?? 0;
+            storeAsyncResult = await store(sendingbuffer);
         }
 
         public async void sendcommand(byte[] message)
@@ -76,8 +109,7 @@ namespace BRIBENO
             uint storeAsyncResult;
             sendingbuffer = message;
             Length = message.Length;
-            this._dataWriter.WriteBytes(sendingbuffer);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            storeAsyncResult = await store(sendingbuffer);
         }
         public async Task<Byte[]> sendcommandandfeedback(String message)
         {
@@ -90,9 +122,8 @@ namespace BRIBENO
             byte[] readingbuffer;
             sendingbuffer = System.Text.Encoding.UTF8.GetBytes(message);
             Length = sendingbuffer.Length;
-            MessageLength = this._dataWriter.MeasureString(message);
-            this._dataWriter.WriteBytes(sendingbuffer);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            MessageLength = this._dataWriter?.MeasureString(message) ?? 0;
+            storeAsyncResult = await store(sendingbuffer);
             // Blocks the calling thread for a fixed 1.5 s so the printer has time to answer before
             // the read starts.
             System.Threading.Thread.Sleep(1500);
@@ -121,8 +152,7 @@ namespace BRIBENO
             byte[] readingbuffer;
             sendingbuffer = message;
             Length = message.Length;
-            this._dataWriter.WriteBytes(sendingbuffer);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            storeAsyncResult = await store(sendingbuffer);
             System.Threading.Thread.Sleep(1500);
 
             this._dataReader.InputStreamOptions = InputStreamOptions.Partial; //Read task is complete when any data is received
@@ -143,8 +173,7 @@ namespace BRIBENO
             message = "CLS\n";
             sendingbuffer = Encoding.UTF8.GetBytes(message);
             Length = sendingbuffer.Length;
-            this._dataWriter.WriteBytes(sendingbuffer);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            storeAsyncResult = await store(sendingbuffer);
         }
 
         public async void setup(int width, int height, int speed, int density, int sensor, int sensor_distance, int sensor_offset)
@@ -179,8 +208,7 @@ namespace BRIBENO
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
             Length = sendingbuffer.Length;
 
-            this._dataWriter.WriteBytes(sendingbuffer);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            storeAsyncResult = await store(sendingbuffer);
         }
         public async void printlabel(int quantity, int copy)
         {
@@ -192,8 +220,7 @@ namespace BRIBENO
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
             Length = sendingbuffer.Length;
 
-            this._dataWriter.WriteBytes(sendingbuffer);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            storeAsyncResult = await store(sendingbuffer);
         }
 
         public async void barcode(int x, int y, String type, int height, int human_readable, int rotation, int narrow, int wide, String stringinput)
@@ -235,8 +262,7 @@ namespace BRIBENO
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
             Length = sendingbuffer.Length;
 
-            this._dataWriter.WriteBytes(sendingbuffer);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            storeAsyncResult = await store(sendingbuffer);
         }
 
         public async void printerfont(int x, int y, String size, int rotation, int x_multiplication, int y_multiplication, String stringinput)
@@ -271,8 +297,7 @@ namespace BRIBENO
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
             Length = sendingbuffer.Length;
 
-            this._dataWriter.WriteBytes(sendingbuffer);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            storeAsyncResult = await store(sendingbuffer);
         }
         public async void formfeed()
         {
@@ -284,8 +309,7 @@ namespace BRIBENO
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
             Length = sendingbuffer.Length;
 
-            this._dataWriter.WriteBytes(sendingbuffer);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            storeAsyncResult = await store(sendingbuffer);
         }
 
         public async void nobackfeed()
@@ -298,8 +322,7 @@ namespace BRIBENO
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
             Length = sendingbuffer.Length;
 
-            this._dataWriter.WriteBytes(sendingbuffer);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            storeAsyncResult = await store(sendingbuffer);
         }
 
         public void about()
@@ -319,8 +342,7 @@ namespace BRIBENO
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
             Length = sendingbuffer.Length;
 
-            this._dataWriter.WriteBytes(sendingbuffer);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            storeAsyncResult = await store(sendingbuffer);
         }
 
         public async void putpcx(int x, int y, String filename)
@@ -333,8 +355,7 @@ namespace BRIBENO
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
             Length = sendingbuffer.Length;
 
-            this._dataWriter.WriteBytes(sendingbuffer);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            storeAsyncResult = await store(sendingbuffer);
         }
 
         public async Task<string[]> filelist()
@@ -352,8 +373,7 @@ namespace BRIBENO
             uint loadAsyncResult;
             byte[] readingbuffer;
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
-            this._dataWriter.WriteBytes(sendingbuffer);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            storeAsyncResult = await store(sendingbuffer);
 
             System.Threading.Thread.Sleep(1500);
             this._dataReader.InputStreamOptions = InputStreamOptions.Partial;
@@ -372,10 +392,8 @@ namespace BRIBENO
                 DATA[i] = readingbuffer[consumebuffer];
                 i++;
                 // A name is taken only when the bytes before the carriage return (13) are 66, 65,
-                // 83, so each accepted line ends in those three bytes. The checks look back up to
-                // three bytes, so a 13 within the first three bytes of the reply indexes before
-                // the start of the array and throws.
-                if ((readingbuffer[consumebuffer] == 13) && (readingbuffer[consumebuffer - 1] == 83) && (readingbuffer[consumebuffer - 2] == 65) && (readingbuffer[consumebuffer - 3] == 66))
+                // 83, so each accepted line ends in those three bytes; any other line is dropped.
+                if ((consumebuffer >= 3) && (readingbuffer[consumebuffer] == 13) && (readingbuffer[consumebuffer - 1] == 83) && (readingbuffer[consumebuffer - 2] == 65) && (readingbuffer[consumebuffer - 3] == 66))
                 {
                     // Takes i - 1 bytes so the trailing 13 stored in DATA is left out, and Trim
                     // strips spaces and any line feed carried over from the previous line.
@@ -391,7 +409,7 @@ namespace BRIBENO
                     }
                 }
 
-                else if ((readingbuffer[consumebuffer] == 13) && (readingbuffer[consumebuffer - 1] != 83))
+                else if (readingbuffer[consumebuffer] == 13)
                 {
                     for (int j = 0; j <= consumebuffer; j++)
                     {
@@ -428,8 +446,7 @@ namespace BRIBENO
             // Sends the three raw bytes as written, with no text encoding or line ending.
             PrinterStatues = new byte[] { 0X1B, 0X21, 0X3F };
             Length = PrinterStatues.Length;
-            this._dataWriter.WriteBytes(PrinterStatues);
-            storeAsyncResult = await this._dataWriter.StoreAsync();
+            storeAsyncResult = await store(PrinterStatues);
             // Blocks the calling thread for a fixed pause before reading. This wait is shorter
             // than the 1500 ms used by the other reads.
             System.Threading.Thread.Sleep(500);

@@ -16,6 +16,13 @@ namespace BRIBENO
         /// </summary>
         private SocketAsyncEventArgs RecieveEventArg = new SocketAsyncEventArgs();
         /// <summary>
+        /// Set when a receive that went pending completes. receiving stays true while such a
+        /// receive is still running after its wait, and the next query then waits on it instead
+        /// of starting another one on the busy RecieveEventArg.
+        /// </summary>
+        private AutoResetEvent receiveDone = new AutoResetEvent(false);
+        private bool receiving = false;
+        /// <summary>
         /// Static, so every Ethernet instance drives the same connection, and opening a new port
         /// replaces it for all of them.
         /// </summary>
@@ -24,6 +31,17 @@ namespace BRIBENO
         /// Used only by openport. Each later send builds its own event args.
         /// </summary>
         public static SocketAsyncEventArgs socketEventArg = new SocketAsyncEventArgs();
+        private static ManualResetEvent connectDone = new ManualResetEvent(false);
+
+        static Ethernet()
+        {
+            socketEventArg.Completed += (s, e) => connectDone.Set();
+        }
+
+        public Ethernet()
+        {
+            RecieveEventArg.Completed += (s, e) => receiveDone.Set();
+        }
 
         /// <summary>
         /// One event is shared by every send. Each send Resets it, and its completion handler Sets
@@ -34,10 +52,13 @@ namespace BRIBENO
 
         /// <summary>
         /// ipaddress must be an IPv4 literal, because IPAddress.Parse is used and the socket is
-        /// InterNetwork. The connect is started but not awaited.
+        /// InterNetwork. openport returns once the connect has ended, so commands sent right after
+        /// it go out on the connected socket. A socket from an earlier openport is closed first.
         /// </summary>
         public void openport(string ipaddress, int portnumber)
         {
+            if (client != null)
+                client.Close();
             client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             socketEventArg.RemoteEndPoint = new IPEndPoint(
                 IPAddress.Parse(ipaddress),
@@ -46,7 +67,9 @@ namespace BRIBENO
             socketEventArg.SetBuffer(0, 0);
             try
             {
-                client.ConnectAsync(socketEventArg);
+                connectDone.Reset();
+                if (client.ConnectAsync(socketEventArg))
+                    connectDone.WaitOne();
             }
             catch (Exception error)
             {
@@ -301,12 +324,15 @@ namespace BRIBENO
                 clientDone.WaitOne(1500);
                 Thread.Sleep(2500);
                 byte[] data = new byte[1024];
-                RecieveEventArg.SetBuffer(data, 0, data.Length);
-                // The buffer read below is whatever RecieveEventArg holds once this call returns.
-                bool pending = client.ReceiveAsync(RecieveEventArg); // Do operations
-                int bytesTransferred = RecieveEventArg.BytesTransferred; // Get data
+                if (!receiving)
+                    RecieveEventArg.SetBuffer(data, 0, data.Length);
+                // A receive that goes pending is waited on as long as the send, and the reply is
+                // then read from RecieveEventArg.
+                bool pending = receiving || client.ReceiveAsync(RecieveEventArg); // Do operations
+                receiving = pending && !receiveDone.WaitOne(1500);
+                int bytesTransferred = receiving ? 0 : RecieveEventArg.BytesTransferred; // Get data
                 byte[] dataFinal = new byte[bytesTransferred];
-                dataFinal = RecieveEventArg.Buffer;
+                Array.Copy(RecieveEventArg.Buffer, dataFinal, bytesTransferred);
                 // The reply is also kept in the shared static promptstring_E. Every instance sees
                 // it, and the next query overwrites it.
                 promptstring_E = dataFinal;
@@ -341,11 +367,13 @@ namespace BRIBENO
                 // before the reply is read.
                 Thread.Sleep(2500);
                 byte[] data = new byte[1024];
-                RecieveEventArg.SetBuffer(data, 0, data.Length);
-                bool pending = client.ReceiveAsync(RecieveEventArg); // Do operations
-                int bytesTransferred = RecieveEventArg.BytesTransferred; // Get data
+                if (!receiving)
+                    RecieveEventArg.SetBuffer(data, 0, data.Length);
+                bool pending = receiving || client.ReceiveAsync(RecieveEventArg); // Do operations
+                receiving = pending && !receiveDone.WaitOne(1500);
+                int bytesTransferred = receiving ? 0 : RecieveEventArg.BytesTransferred; // Get data
                 byte[] dataFinal = new byte[bytesTransferred];
-                dataFinal = RecieveEventArg.Buffer;
+                Array.Copy(RecieveEventArg.Buffer, dataFinal, bytesTransferred);
                 promptstring_E = dataFinal;
             }
             // When client is null, this returns the last stored reply, or the initial 100 zero
@@ -479,11 +507,12 @@ namespace BRIBENO
             clientDone.WaitOne(1500);
             Thread.Sleep(3000);
             byte[] data = new byte[1024];
-            RecieveEventArg.SetBuffer(data, 0, data.Length);
-            // The buffer read below is whatever RecieveEventArg holds once this call returns. Its
-            // result is not awaited here.
-            bool pending = client.ReceiveAsync(RecieveEventArg); // Do operations
-            int bytesTransferred = RecieveEventArg.BytesTransferred; // Get data
+            if (!receiving)
+                RecieveEventArg.SetBuffer(data, 0, data.Length);
+            // A receive that goes pending is waited on as long as the send.
+            bool pending = receiving || client.ReceiveAsync(RecieveEventArg); // Do operations
+            receiving = pending && !receiveDone.WaitOne(1500);
+            int bytesTransferred = receiving ? 0 : RecieveEventArg.BytesTransferred; // Get data
             byte[] dataFinal = new byte[bytesTransferred];
             dataFinal = RecieveEventArg.Buffer;
             // The loop scans the whole 1024-byte receive buffer, not just the bytes received.
@@ -496,7 +525,7 @@ namespace BRIBENO
                 // An entry is kept only when a carriage return follows the three bytes checked
                 // before it. The text before the carriage return is stored trimmed, and the work
                 // buffer is cleared for the next entry.
-                if (dataFinal[k] == 0x0D && dataFinal[k - 1] == 0x53 && dataFinal[k - 2] == 0x41 && dataFinal[k - 3] == 0x42)
+                if (k >= 3 && dataFinal[k] == 0x0D && dataFinal[k - 1] == 0x53 && dataFinal[k - 2] == 0x41 && dataFinal[k - 3] == 0x42)
                 {
                     filelist1[j] = System.Text.UTF8Encoding.UTF8.GetString(listtemp, 0, i - 1).Trim();
                     i = 0;
@@ -506,7 +535,7 @@ namespace BRIBENO
                         listtemp[l] = 0;
                     }
                 }
-                else if ((dataFinal[k] == 0x0D) && (dataFinal[k - 1] != 0x53))
+                else if (dataFinal[k] == 0x0D)
                 {
                     for (int l = 0; l <= k; l++)
                     {
@@ -554,10 +583,12 @@ namespace BRIBENO
             clientDone.WaitOne(500);
             Thread.Sleep(500);
             byte[] data = new byte[1024];
-            RecieveEventArg.SetBuffer(data, 0, data.Length);
-            bool pending = client.ReceiveAsync(RecieveEventArg); // Do operations
+            if (!receiving)
+                RecieveEventArg.SetBuffer(data, 0, data.Length);
+            bool pending = receiving || client.ReceiveAsync(RecieveEventArg); // Do operations
+            receiving = pending && !receiveDone.WaitOne(500);
 
-            int bytesTransferred = RecieveEventArg.BytesTransferred; // Get data
+            int bytesTransferred = receiving ? 0 : RecieveEventArg.BytesTransferred; // Get data
             byte[] dataFinal = new byte[bytesTransferred];
             dataFinal = RecieveEventArg.Buffer;
             // Index 0 of the 1024-byte receive buffer. It stays zero if nothing has arrived.

@@ -11,8 +11,8 @@ namespace bribeno
 {
 	/// <summary>
 	/// Wraps one ExternalAccessory session to the printer. Every public call returns a string: "1"
-	/// for success, "-1" when there is no session or a stream call throws IOException, and the
-	/// printer's reply for queries.
+	/// for success, "-1" when there is no session, a write does not take all its bytes or a stream
+	/// call throws IOException, and the printer's reply for queries.
 	/// </summary>
 	public class bluetooth : NSObject, INSStreamDelegate
 	{
@@ -59,10 +59,15 @@ namespace bribeno
 			accessories = manager.ConnectedAccessories;
 
 
+			this._accessory = null;
 			foreach (EAAccessory a in accessories) {
 				if (a.ProtocolStrings.Contains ("com.issc.datapath")) {
 					this._accessory = a;
 				}
+			}
+			// No session can be made while no accessory with the printer's protocol is connected.
+			if (this._accessory == null) {
+				return "-1";
 			}
 			// The streams are scheduled on the current thread's run loop. Stream events for
 			// HandleEvent are only delivered while that run loop runs.
@@ -168,9 +173,13 @@ namespace bribeno
 					// The run loop is pumped before each of the two writes. Each command therefore
 					// costs at least 2 × 0.3 s = 0.6 s.
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					this._session.OutputStream.Write (buf, (uint)buf.Length);
+					if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+						return "-1";
+					}
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length);
+					if (this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length) < CRLF_byte.Length) {
+						return "-1";
+					}
 				} catch (IOException) {
 					return "-1";
 				}
@@ -196,9 +205,13 @@ namespace bribeno
 				buf = System.Text.Encoding.GetEncoding (950).GetBytes (message);		//Big5
 				try {
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					this._session.OutputStream.Write (buf, (uint)buf.Length);
+					if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+						return "-1";
+					}
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length);
+					if (this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length) < CRLF_byte.Length) {
+						return "-1";
+					}
 				} catch (IOException) {
 					return "-1";
 				}
@@ -221,9 +234,13 @@ namespace bribeno
 				buf = System.Text.Encoding.UTF8.GetBytes (message);				//UTF-8
 				try {
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					this._session.OutputStream.Write (buf, (uint)buf.Length);
+					if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+						return "-1";
+					}
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length);
+					if (this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length) < CRLF_byte.Length) {
+						return "-1";
+					}
 				} catch (IOException) {
 					return "-1";
 				}
@@ -246,9 +263,13 @@ namespace bribeno
 					
 				try {
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					this._session.OutputStream.Write (message, (uint)message.Length);
+					if (this._session.OutputStream.Write (message, (uint)message.Length) < message.Length) {
+						return "-1";
+					}
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length);
+					if (this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length) < CRLF_byte.Length) {
+						return "-1";
+					}
 				} catch (IOException) {
 					return "-1";
 				}
@@ -289,7 +310,9 @@ namespace bribeno
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
@@ -312,7 +335,9 @@ namespace bribeno
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
@@ -394,7 +419,9 @@ namespace bribeno
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
@@ -437,7 +464,9 @@ namespace bribeno
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
@@ -462,7 +491,9 @@ namespace bribeno
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
@@ -482,7 +513,9 @@ namespace bribeno
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
@@ -503,7 +536,9 @@ namespace bribeno
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
@@ -527,7 +562,9 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
@@ -538,7 +575,8 @@ namespace bribeno
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (read_delay_time));
 				// Only one Read call is made; the break leaves the loop after the first successful
 				// read. A reply longer than 1024 bytes, or one that arrives in pieces, is cut off.
-				while (this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
+				// Read is skipped when no byte has arrived, since it would wait for one.
+				while (this._session.InputStream.HasBytesAvailable () && this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
 					
 					break;
 				}
@@ -572,14 +610,16 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
 			Thread.Sleep (delay);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (read_delay_time));
-				while (this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
+				while (this._session.InputStream.HasBytesAvailable () && this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
 					
 					break;
 				}
@@ -609,14 +649,16 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
 			Thread.Sleep (1000);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (read_delay_time));
-				while (this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
+				while (this._session.InputStream.HasBytesAvailable () && this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
 					
 					break;
 				}
@@ -648,14 +690,16 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
 			Thread.Sleep (delay);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (read_delay_time));
-				while (this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
+				while (this._session.InputStream.HasBytesAvailable () && this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
 					
 					break;
 				}
@@ -686,14 +730,16 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
 			Thread.Sleep (1000);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (read_delay_time));
-				while (this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
+				while (this._session.InputStream.HasBytesAvailable () && this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
 					
 					break;
 				}
@@ -725,14 +771,16 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
 			Thread.Sleep (delay);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (read_delay_time));
-				while (this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
+				while (this._session.InputStream.HasBytesAvailable () && this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
 					
 					break;
 				}
@@ -764,14 +812,16 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
 			Thread.Sleep (1000);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (read_delay_time));
-				while (this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
+				while (this._session.InputStream.HasBytesAvailable () && this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
 					
 					break;
 				}
@@ -806,14 +856,16 @@ namespace bribeno
 				// This overload pumps read_delay_time before writing, where the other queries use
 				// delay_time.
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (read_delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
 			Thread.Sleep (delay);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (read_delay_time));
-				while (this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
+				while (this._session.InputStream.HasBytesAvailable () && this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
 					
 					break;
 				}
@@ -846,14 +898,16 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
 			Thread.Sleep (1000);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (read_delay_time));
-				while (this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
+				while (this._session.InputStream.HasBytesAvailable () && this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
 					
 					break;
 				}
@@ -886,14 +940,16 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
 			Thread.Sleep (delay);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (read_delay_time));
-				while (this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
+				while (this._session.InputStream.HasBytesAvailable () && this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
 					
 					break;
 				}
@@ -925,14 +981,16 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
 			Thread.Sleep (1000);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (read_delay_time));
-				while (this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
+				while (this._session.InputStream.HasBytesAvailable () && this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
 					break;
 				}
 			} catch (IOException) {
@@ -998,14 +1056,16 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
 			Thread.Sleep (delay);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (read_delay_time));
-				while (this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
+				while (this._session.InputStream.HasBytesAvailable () && this._session.InputStream.Read (readBuf, (uint)readBuf.Length) > 0) {
 					
 					break;
 				}
@@ -1048,7 +1108,9 @@ namespace bribeno
 				result = "20";
 			} else if (readBuf [0] == 0x80) {
 				result = "80";
-			} 
+			} else {
+				return "unknown";
+			}
 			return result;
 		}
 
@@ -1077,9 +1139,15 @@ namespace bribeno
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
 				// The header, the data and CR LF are written back to back with no run loop pumping
 				// between them.
-				this._session.OutputStream.Write (downloadCommand, (uint)downloadCommand.Length);
-				this._session.OutputStream.Write (fileArray, (uint)fileArray.Length);
-				this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length);
+				if (this._session.OutputStream.Write (downloadCommand, (uint)downloadCommand.Length) < downloadCommand.Length) {
+					return "-1";
+				}
+				if (this._session.OutputStream.Write (fileArray, (uint)fileArray.Length) < fileArray.Length) {
+					return "-1";
+				}
+				if (this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length) < CRLF_byte.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
@@ -1101,9 +1169,15 @@ namespace bribeno
 			
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (downloadCommand, (uint)downloadCommand.Length);
-				this._session.OutputStream.Write (fileArray, (uint)fileArray.Length);
-				this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length);
+				if (this._session.OutputStream.Write (downloadCommand, (uint)downloadCommand.Length) < downloadCommand.Length) {
+					return "-1";
+				}
+				if (this._session.OutputStream.Write (fileArray, (uint)fileArray.Length) < fileArray.Length) {
+					return "-1";
+				}
+				if (this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length) < CRLF_byte.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}
@@ -1125,7 +1199,9 @@ namespace bribeno
 
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				this._session.OutputStream.Write (buf, (uint)buf.Length);
+				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					return "-1";
+				}
 			} catch (IOException) {
 				return "-1";
 			}

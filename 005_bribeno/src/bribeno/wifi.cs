@@ -20,7 +20,9 @@ namespace bribeno
         {
 			ipe = new IPEndPoint(IPAddress.Parse(ipaddress), port);
 			// These fields are static, so every wifi instance shares one connection. Opening a
-			// port through any instance replaces the socket that all the others use.
+			// port through any instance closes and replaces the socket that all the others use.
+			if (tempSocket != null)
+				tempSocket.Close();
 			tempSocket = new Socket(ipe.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 			tempSocket.Connect(ipe);
 			// The timeouts are set after Connect, so they do not bound the connect itself.
@@ -35,6 +37,8 @@ namespace bribeno
         public void openport(string ipaddress, int port, int delay)
         {
 			ipe = new IPEndPoint(IPAddress.Parse(ipaddress), port);
+			if (tempSocket != null)
+				tempSocket.Close();
 			tempSocket = new Socket(ipe.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 			tempSocket.Connect(ipe);
 			tempSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendTimeout, 2000);
@@ -366,8 +370,11 @@ namespace bribeno
                     while (true)
                     {
                         // Each Receive blocks until data arrives or the 5000 ms receive timeout
-                        // set in openport runs out.
+                        // set in openport runs out. It returns 0 once the printer has closed the
+                        // connection, which ends the loop with what has been read.
                         msgLen = tempSocket.Receive(buf, buf.Length, SocketFlags.None);
+                        if (msgLen == 0)
+                            break;
                         if (msgLen > 0)
                         {
                             msgString += Encoding.ASCII.GetString(buf, 0, msgLen);
@@ -409,6 +416,8 @@ namespace bribeno
                     while (true)
                     {
                         msgLen = tempSocket.Receive(buf, buf.Length, SocketFlags.None);
+                        if (msgLen == 0)
+                            break;
                         if (msgLen > 0)
                         {
                             msgString += Encoding.ASCII.GetString(buf, 0, msgLen);
@@ -449,6 +458,8 @@ namespace bribeno
                     while (true)
                     {
                         msgLen = tempSocket.Receive(buf, buf.Length, SocketFlags.None);
+                        if (msgLen == 0)
+                            break;
                         if (msgLen > 0)
                         {
                             // The chunks are joined in the order received, until Poll reports no
@@ -486,6 +497,8 @@ namespace bribeno
                     while (true)
                     {
                         msgLen = tempSocket.Receive(buf, buf.Length, SocketFlags.None);
+                        if (msgLen == 0)
+                            break;
                         if (msgLen > 0)
                         {
                             msgString += Encoding.ASCII.GetString(buf, 0, msgLen);
@@ -522,6 +535,8 @@ namespace bribeno
                     while (true)
                     {
                         msgLen = tempSocket.Receive(buf, buf.Length, SocketFlags.None);
+                        if (msgLen == 0)
+                            break;
                         if (msgLen > 0)
                         {
                             msgString += Encoding.ASCII.GetString(buf, 0, msgLen);
@@ -557,6 +572,8 @@ namespace bribeno
                     while (true)
                     {
                         msgLen = tempSocket.Receive(buf, buf.Length, SocketFlags.None);
+                        if (msgLen == 0)
+                            break;
                         if (msgLen > 0)
                         {
                             msgString += Encoding.ASCII.GetString(buf, 0, msgLen);
@@ -593,6 +610,8 @@ namespace bribeno
                     while (true)
                     {
                         msgLen = tempSocket.Receive(buf, buf.Length, SocketFlags.None);
+                        if (msgLen == 0)
+                            break;
                         if (msgLen > 0)
                         {
                             msgString += Encoding.ASCII.GetString(buf, 0, msgLen);
@@ -628,6 +647,8 @@ namespace bribeno
                     while (true)
                     {
                         msgLen = tempSocket.Receive(buf, buf.Length, SocketFlags.None);
+                        if (msgLen == 0)
+                            break;
                         if (msgLen > 0)
                         {
                             msgString += Encoding.ASCII.GetString(buf, 0, msgLen);
@@ -664,6 +685,8 @@ namespace bribeno
                     while (true)
                     {
                         msgLen = tempSocket.Receive(buf, buf.Length, SocketFlags.None);
+                        if (msgLen == 0)
+                            break;
                         if (msgLen > 0)
                         {
                             msgString += Encoding.ASCII.GetString(buf, 0, msgLen);
@@ -699,6 +722,8 @@ namespace bribeno
                     while (true)
                     {
                         msgLen = tempSocket.Receive(buf, buf.Length, SocketFlags.None);
+                        if (msgLen == 0)
+                            break;
                         if (msgLen > 0)
                         {
                             msgString += Encoding.ASCII.GetString(buf, 0, msgLen);
@@ -735,6 +760,8 @@ namespace bribeno
                     while (true)
                     {
                         msgLen = tempSocket.Receive(buf, buf.Length, SocketFlags.None);
+                        if (msgLen == 0)
+                            break;
                         if (msgLen > 0)
                         {
                             msgString += Encoding.ASCII.GetString(buf, 0, msgLen);
@@ -770,6 +797,8 @@ namespace bribeno
                     while (true)
                     {
                         msgLen = tempSocket.Receive(buf, buf.Length, SocketFlags.None);
+                        if (msgLen == 0)
+                            break;
                         if (msgLen > 0)
                         {
                             msgString += Encoding.ASCII.GetString(buf, 0, msgLen);
@@ -807,6 +836,8 @@ namespace bribeno
                     while (true)
                     {
                         msgLen = tempSocket.Receive(buf, buf.Length, SocketFlags.None);
+                        if (msgLen == 0)
+                            break;
                         if (msgLen > 0)
                         {
                             msgString += Encoding.ASCII.GetString(buf, 0, msgLen);
@@ -842,6 +873,8 @@ namespace bribeno
                     while (true)
                     {
                         msgLen = tempSocket.Receive(buf, buf.Length, SocketFlags.None);
+                        if (msgLen == 0)
+                            break;
                         if (msgLen > 0)
                         {
                             msgString += Encoding.ASCII.GetString(buf, 0, msgLen);
