@@ -41,7 +41,6 @@ namespace Windows.Storage.Streams
         readonly Stream stream;
         readonly List<byte> buffer = new List<byte>();
         public DataWriter(Stream outputStream) { stream = outputStream; }
-        public uint MeasureString(string value) => (uint)System.Text.Encoding.UTF8.GetByteCount(value);
         public void WriteBytes(byte[] value) => buffer.AddRange(value);
 
         Task<uint> storing = Task.FromResult(0u);

@@ -14,11 +14,11 @@ namespace BRIBENO
         /// <summary>
         /// Reused by every receive. Each query replaces its buffer with a fresh 1024-byte array.
         /// </summary>
-        private SocketAsyncEventArgs RecieveEventArg = new SocketAsyncEventArgs();
+        private SocketAsyncEventArgs ReceiveEventArg = new SocketAsyncEventArgs();
         /// <summary>
         /// Set when a receive that went pending completes. receiving stays true while such a
         /// receive is still running after its wait, and the next query then waits on it instead
-        /// of starting another one on the busy RecieveEventArg.
+        /// of starting another one on the busy ReceiveEventArg.
         /// </summary>
         private AutoResetEvent receiveDone = new AutoResetEvent(false);
         private bool receiving = false;
@@ -40,7 +40,7 @@ namespace BRIBENO
 
         public Ethernet()
         {
-            RecieveEventArg.Completed += (s, e) => receiveDone.Set();
+            ReceiveEventArg.Completed += (s, e) => receiveDone.Set();
         }
 
         /// <summary>
@@ -182,22 +182,22 @@ namespace BRIBENO
         public void barcode(int x, int y, string type, int height, int human_readable, int rotation, int narrow, int wide, string stringinput)
         {
             string command = "";
-            string command1 = "BARCODE ";
-            string command2 = x + "," + y;
-            string command3 = "\"" + type + "\"";
-            string command4 = "" + height;
-            string command6 = "" + human_readable;
-            string command8 = "" + rotation;
-            string command10 = "" + narrow;
-            string command12 = "" + wide;
+            string keyword = "BARCODE ";
+            string xyposition = x + "," + y;
+            string typecode = "\"" + type + "\"";
+            string heightstring = "" + height;
+            string human_readablestring = "" + human_readable;
+            string rotationstring = "" + rotation;
+            string narrowstring = "" + narrow;
+            string widestring = "" + wide;
             // The data is wrapped in double quotes with no escaping, so it must not contain a
             // quote of its own.
-            string command14 = "\"" + stringinput + "\"";
+            string contentstring = "\"" + stringinput + "\"";
             string response = "Operation Timeout";
 
             // Fields are joined with " ,". For example, 10,20 with "128", 50, 1, 0, 2, 2 and "ABC"
             // produce BARCODE 10,20 ,"128" ,50 ,1 ,0 ,2 ,2 ,"ABC".
-            command = command1 + command2 + " ," + command3 + " ," + command4 + " ," + command6 + " ," + command8 + " ," + command10 + " ," + command12 + " ," + command14 + "\n";
+            command = keyword + xyposition + " ," + typecode + " ," + heightstring + " ," + human_readablestring + " ," + rotationstring + " ," + narrowstring + " ," + widestring + " ," + contentstring + "\n";
             byte[] byteData = Encoding.UTF8.GetBytes(command);
             int length = byteData.Length;
             if (client != null)
@@ -220,18 +220,18 @@ namespace BRIBENO
         public void printerfont(int x, int y, string size, int rotation, int x_multiplication, int y_multiplication, string stringinput)
         {
             string command = "";
-            string command1 = "TEXT ";
-            string command2 = x + "," + y;
-            string command3 = "\"" + size + "\"";
-            string command4 = "" + rotation;
-            string command6 = "" + x_multiplication;
-            string command8 = "" + y_multiplication;
+            string keyword = "TEXT ";
+            string xyposition = x + "," + y;
+            string sizestring = "\"" + size + "\"";
+            string rotationstring = "" + rotation;
+            string x_multiplicationstring = "" + x_multiplication;
+            string y_multiplicationstring = "" + y_multiplication;
             // The text is quoted without escaping, so an embedded double quote would end the field
             // early.
-            string command14 = "\"" + stringinput + "\"";
+            string contentstring = "\"" + stringinput + "\"";
             string response = "Operation Timeout";
 
-            command = command1 + command2 + " ," + command3 + " ," + command4 + " ," + command6 + " ," + command8 + " ," + command14 + "\n";
+            command = keyword + xyposition + " ," + sizestring + " ," + rotationstring + " ," + x_multiplicationstring + " ," + y_multiplicationstring + " ," + contentstring + "\n";
             byte[] byteData = Encoding.UTF8.GetBytes(command);
             int length = byteData.Length;
             if (client != null)
@@ -325,14 +325,14 @@ namespace BRIBENO
                 Thread.Sleep(2500);
                 byte[] data = new byte[1024];
                 if (!receiving)
-                    RecieveEventArg.SetBuffer(data, 0, data.Length);
+                    ReceiveEventArg.SetBuffer(data, 0, data.Length);
                 // A receive that goes pending is waited on as long as the send, and the reply is
-                // then read from RecieveEventArg.
-                bool pending = receiving || client.ReceiveAsync(RecieveEventArg); // Do operations
+                // then read from ReceiveEventArg.
+                bool pending = receiving || client.ReceiveAsync(ReceiveEventArg); // Do operations
                 receiving = pending && !receiveDone.WaitOne(1500);
-                int bytesTransferred = receiving ? 0 : RecieveEventArg.BytesTransferred; // Get data
+                int bytesTransferred = receiving ? 0 : ReceiveEventArg.BytesTransferred; // Get data
                 byte[] dataFinal = new byte[bytesTransferred];
-                Array.Copy(RecieveEventArg.Buffer, dataFinal, bytesTransferred);
+                Array.Copy(ReceiveEventArg.Buffer, dataFinal, bytesTransferred);
                 // The reply is also kept in the shared static promptstring_E. Every instance sees
                 // it, and the next query overwrites it.
                 promptstring_E = dataFinal;
@@ -368,12 +368,12 @@ namespace BRIBENO
                 Thread.Sleep(2500);
                 byte[] data = new byte[1024];
                 if (!receiving)
-                    RecieveEventArg.SetBuffer(data, 0, data.Length);
-                bool pending = receiving || client.ReceiveAsync(RecieveEventArg); // Do operations
+                    ReceiveEventArg.SetBuffer(data, 0, data.Length);
+                bool pending = receiving || client.ReceiveAsync(ReceiveEventArg); // Do operations
                 receiving = pending && !receiveDone.WaitOne(1500);
-                int bytesTransferred = receiving ? 0 : RecieveEventArg.BytesTransferred; // Get data
+                int bytesTransferred = receiving ? 0 : ReceiveEventArg.BytesTransferred; // Get data
                 byte[] dataFinal = new byte[bytesTransferred];
-                Array.Copy(RecieveEventArg.Buffer, dataFinal, bytesTransferred);
+                Array.Copy(ReceiveEventArg.Buffer, dataFinal, bytesTransferred);
                 promptstring_E = dataFinal;
             }
             // When client is null, this returns the last stored reply, or the initial 100 zero
@@ -486,7 +486,7 @@ namespace BRIBENO
             int length = byteData.Length;
             // At most 100 names fit. The result is copied into an array sized to the count
             // actually found, so an empty listing returns a zero-length array.
-            string[] filelist1 = new string[100];
+            string[] filelist = new string[100];
             byte[] listtemp = new byte[1024];
             int i = 0, j = 0;
             SocketAsyncEventArgs socketEventArg = new SocketAsyncEventArgs();
@@ -508,13 +508,11 @@ namespace BRIBENO
             Thread.Sleep(3000);
             byte[] data = new byte[1024];
             if (!receiving)
-                RecieveEventArg.SetBuffer(data, 0, data.Length);
+                ReceiveEventArg.SetBuffer(data, 0, data.Length);
             // A receive that goes pending is waited on as long as the send.
-            bool pending = receiving || client.ReceiveAsync(RecieveEventArg); // Do operations
+            bool pending = receiving || client.ReceiveAsync(ReceiveEventArg); // Do operations
             receiving = pending && !receiveDone.WaitOne(1500);
-            int bytesTransferred = receiving ? 0 : RecieveEventArg.BytesTransferred; // Get data
-            byte[] dataFinal = new byte[bytesTransferred];
-            dataFinal = RecieveEventArg.Buffer;
+            byte[] dataFinal = ReceiveEventArg.Buffer; // Get data
             // The loop scans the whole 1024-byte receive buffer, not just the bytes received.
             // Unused bytes stay zero and match none of the tests above.
             for (int k = 0; k < dataFinal.Length; k++)
@@ -527,7 +525,7 @@ namespace BRIBENO
                 // buffer is cleared for the next entry.
                 if (k >= 3 && dataFinal[k] == 0x0D && dataFinal[k - 1] == 0x53 && dataFinal[k - 2] == 0x41 && dataFinal[k - 3] == 0x42)
                 {
-                    filelist1[j] = System.Text.UTF8Encoding.UTF8.GetString(listtemp, 0, i - 1).Trim();
+                    filelist[j] = Encoding.UTF8.GetString(listtemp, 0, i - 1).Trim();
                     i = 0;
                     j++;
                     for (int l = 0; l <= k; l++)
@@ -550,12 +548,12 @@ namespace BRIBENO
             }
             // This trims the fixed 100-slot array down to the j names found. For example, three
             // matched lines give a three-element result.
-            string[] filelist2 = new string[j];
+            string[] extractfilelist = new string[j];
             for (int k = 0; k <= j - 1; k++)
             {
-                filelist2[k] = filelist1[k];
+                extractfilelist[k] = filelist[k];
             }
-            return filelist2;
+            return extractfilelist;
         }
         public async Task<byte> PrinterStatus()
         {
@@ -584,13 +582,11 @@ namespace BRIBENO
             Thread.Sleep(500);
             byte[] data = new byte[1024];
             if (!receiving)
-                RecieveEventArg.SetBuffer(data, 0, data.Length);
-            bool pending = receiving || client.ReceiveAsync(RecieveEventArg); // Do operations
+                ReceiveEventArg.SetBuffer(data, 0, data.Length);
+            bool pending = receiving || client.ReceiveAsync(ReceiveEventArg); // Do operations
             receiving = pending && !receiveDone.WaitOne(500);
 
-            int bytesTransferred = receiving ? 0 : RecieveEventArg.BytesTransferred; // Get data
-            byte[] dataFinal = new byte[bytesTransferred];
-            dataFinal = RecieveEventArg.Buffer;
+            byte[] dataFinal = ReceiveEventArg.Buffer; // Get data
             // Index 0 of the 1024-byte receive buffer. It stays zero if nothing has arrived.
             byte statusValue = dataFinal[0];
             return statusValue;

@@ -92,50 +92,31 @@ namespace BRIBENO
         public async void sendcommand(String message)
         {
             byte[] sendingbuffer;
-            int Length;
-            uint storeAsyncResult;
             sendingbuffer = Encoding.UTF8.GetBytes(message);
-            Length = sendingbuffer.Length;
-            // Note that MeasureString only measures the text; the bytes actually sent come from
-            // the UTF8 encoding above. There is no writer yet while openport is still connecting.
-            UInt32 MessageLength = this._dataWriter?.MeasureString(message) ?? 0;
-            storeAsyncResult = await store(sendingbuffer);
+            await store(sendingbuffer);
         }
 
         public async void sendcommand(byte[] message)
         {
-            byte[] sendingbuffer;
-            int Length;
-            uint storeAsyncResult;
-            sendingbuffer = message;
-            Length = message.Length;
-            storeAsyncResult = await store(sendingbuffer);
+            await store(message);
         }
         public async Task<Byte[]> sendcommandandfeedback(String message)
         {
             byte[] sendingbuffer;
-            int Length;
-            uint MessageLength;
-            uint storeAsyncResult;
-            DataReader localDataReaderObject;
-            uint loadAsyncResult;
             byte[] readingbuffer;
             sendingbuffer = System.Text.Encoding.UTF8.GetBytes(message);
-            Length = sendingbuffer.Length;
-            MessageLength = this._dataWriter?.MeasureString(message) ?? 0;
-            storeAsyncResult = await store(sendingbuffer);
+            await store(sendingbuffer);
             // Blocks the calling thread for a fixed 1.5 s so the printer has time to answer before
             // the read starts.
             System.Threading.Thread.Sleep(1500);
 
             this._dataReader.InputStreamOptions = InputStreamOptions.Partial; //Read task is complete when any data is received
 
-            localDataReaderObject = _dataReader;
             // Returns after the first chunk of up to 1024 bytes, so a longer or slower answer may
             // arrive only partly.
-            loadAsyncResult = await localDataReaderObject.LoadAsync(1024);
-            readingbuffer = new byte[localDataReaderObject.UnconsumedBufferLength];
-            localDataReaderObject.ReadBytes(readingbuffer);
+            await this._dataReader.LoadAsync(1024);
+            readingbuffer = new byte[this._dataReader.UnconsumedBufferLength];
+            this._dataReader.ReadBytes(readingbuffer);
             // Stores the last reply in the shared static field, so every instance sees the most
             // recent answer from any call.
             promptstring = readingbuffer;
@@ -144,23 +125,15 @@ namespace BRIBENO
         }
         public async Task<Byte[]> sendcommandandfeedback(byte[] message)
         {
-            byte[] sendingbuffer;
-            int Length;
-            uint storeAsyncResult;
-            DataReader localDataReaderObject;
-            uint loadAsyncResult;
             byte[] readingbuffer;
-            sendingbuffer = message;
-            Length = message.Length;
-            storeAsyncResult = await store(sendingbuffer);
+            await store(message);
             System.Threading.Thread.Sleep(1500);
 
             this._dataReader.InputStreamOptions = InputStreamOptions.Partial; //Read task is complete when any data is received
 
-            localDataReaderObject = _dataReader;
-            loadAsyncResult = await localDataReaderObject.LoadAsync(1024);
-            readingbuffer = new byte[localDataReaderObject.UnconsumedBufferLength];
-            localDataReaderObject.ReadBytes(readingbuffer);
+            await this._dataReader.LoadAsync(1024);
+            readingbuffer = new byte[this._dataReader.UnconsumedBufferLength];
+            this._dataReader.ReadBytes(readingbuffer);
             promptstring = readingbuffer;
             return readingbuffer;
         }
@@ -168,12 +141,9 @@ namespace BRIBENO
         {
             string message;
             byte[] sendingbuffer;
-            int Length;
-            uint storeAsyncResult;
             message = "CLS\n";
             sendingbuffer = Encoding.UTF8.GetBytes(message);
-            Length = sendingbuffer.Length;
-            storeAsyncResult = await store(sendingbuffer);
+            await store(sendingbuffer);
         }
 
         public async void setup(int width, int height, int speed, int density, int sensor, int sensor_distance, int sensor_offset)
@@ -184,8 +154,6 @@ namespace BRIBENO
             String densitystring;
             String sensorstring;
             byte[] sendingbuffer;
-            int Length;
-            uint storeAsyncResult;
             commandline = "";
             sizestring = "SIZE " + width + " mm, " + height + " mm";
             speedstring = "SPEED " + speed;
@@ -206,21 +174,17 @@ namespace BRIBENO
             // "SIZE 40 mm, 30 mm\nSPEED 4\nDENSITY 8\nGAP 2 mm, 0 mm\n".
             commandline = sizestring + "\n" + speedstring + "\n" + densitystring + "\n" + sensorstring + "\n";
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
-            Length = sendingbuffer.Length;
 
-            storeAsyncResult = await store(sendingbuffer);
+            await store(sendingbuffer);
         }
         public async void printlabel(int quantity, int copy)
         {
             String commandline;
             byte[] sendingbuffer;
-            int Length;
-            uint storeAsyncResult;
             commandline = "PRINT " + quantity + ", " + copy + "\n";
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
-            Length = sendingbuffer.Length;
 
-            storeAsyncResult = await store(sendingbuffer);
+            await store(sendingbuffer);
         }
 
         public async void barcode(int x, int y, String type, int height, int human_readable, int rotation, int narrow, int wide, String stringinput)
@@ -235,8 +199,6 @@ namespace BRIBENO
             String widestring;
             String contentstring;
             byte[] sendingbuffer;
-            int Length;
-            uint storeAsyncResult;
             commandline = "";
             xyposition = x + "," + y;
             // The type and content are put in double quotes, but quotes inside the text are not
@@ -260,9 +222,8 @@ namespace BRIBENO
                 + " ," + contentstring
                 + "\n";
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
-            Length = sendingbuffer.Length;
 
-            storeAsyncResult = await store(sendingbuffer);
+            await store(sendingbuffer);
         }
 
         public async void printerfont(int x, int y, String size, int rotation, int x_multiplication, int y_multiplication, String stringinput)
@@ -275,8 +236,6 @@ namespace BRIBENO
             String y_multiplicationstring;
             String contentstring;
             byte[] sendingbuffer;
-            int Length;
-            uint storeAsyncResult;
             commandline = "";
             xyposition = x + "," + y;
             sizestring = "\"" + size + "\"";
@@ -295,34 +254,27 @@ namespace BRIBENO
                 + " ," + contentstring
                 + "\n";
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
-            Length = sendingbuffer.Length;
 
-            storeAsyncResult = await store(sendingbuffer);
+            await store(sendingbuffer);
         }
         public async void formfeed()
         {
             String commandline;
             byte[] sendingbuffer;
-            int Length;
-            uint storeAsyncResult;
             commandline = "FORMFEED\n";
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
-            Length = sendingbuffer.Length;
 
-            storeAsyncResult = await store(sendingbuffer);
+            await store(sendingbuffer);
         }
 
         public async void nobackfeed()
         {
             String commandline;
             byte[] sendingbuffer;
-            int Length;
-            uint storeAsyncResult;
             commandline = "SET TEAR OFF\n";
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
-            Length = sendingbuffer.Length;
 
-            storeAsyncResult = await store(sendingbuffer);
+            await store(sendingbuffer);
         }
 
         public void about()
@@ -334,57 +286,46 @@ namespace BRIBENO
         {
             String commandline;
             byte[] sendingbuffer;
-            int Length;
-            uint storeAsyncResult;
             // The file name is sent inside quotes, for example putbmp(10, 20, "A.BMP") sends
             // PUTBMP 10,20,"A.BMP" followed by a line feed.
             commandline = "PUTBMP " + x + "," + y + ",\"" + filename + "\"\n";
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
-            Length = sendingbuffer.Length;
 
-            storeAsyncResult = await store(sendingbuffer);
+            await store(sendingbuffer);
         }
 
         public async void putpcx(int x, int y, String filename)
         {
             String commandline;
             byte[] sendingbuffer;
-            int Length;
-            uint storeAsyncResult;
             commandline = "PUTPCX " + x + "," + y + ",\"" + filename + "\"\n";
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
-            Length = sendingbuffer.Length;
 
-            storeAsyncResult = await store(sendingbuffer);
+            await store(sendingbuffer);
         }
 
         public async Task<string[]> filelist()
         {
             string commandline = "~!F\n";
-            int Length = commandline.Length;
             // Holds at most 100 names, and DATA holds at most 1024 bytes, which matches the single
             // LoadAsync(1024) read below.
             string[] filelist = new string[100];
             byte[] DATA = new byte[1024];
             int i = 0, Fcount = 0;
             byte[] sendingbuffer;
-            uint storeAsyncResult;
-            DataReader localDataReaderObject;
-            uint loadAsyncResult;
             byte[] readingbuffer;
             sendingbuffer = Encoding.UTF8.GetBytes(commandline);
-            storeAsyncResult = await store(sendingbuffer);
+            await store(sendingbuffer);
 
             System.Threading.Thread.Sleep(1500);
             this._dataReader.InputStreamOptions = InputStreamOptions.Partial;
 
             //Receive response message from peripheral device
-            localDataReaderObject = _dataReader;
             // Only one read is made, so a listing that arrives in more than one chunk after the
             // wait is cut short.
-            loadAsyncResult = await localDataReaderObject.LoadAsync(1024);
-            readingbuffer = new byte[localDataReaderObject.UnconsumedBufferLength];
-            localDataReaderObject.ReadBytes(readingbuffer);
+            await this._dataReader.LoadAsync(1024);
+            readingbuffer = new byte[this._dataReader.UnconsumedBufferLength];
+            this._dataReader.ReadBytes(readingbuffer);
 
             //Manage the return data
             for (int consumebuffer = 0; consumebuffer < readingbuffer.Length; consumebuffer++)
@@ -436,17 +377,12 @@ namespace BRIBENO
 
         public async Task<Byte> PrinterStatus()
         {
-            byte[] PrinterStatues;
-            int Length;
-            uint storeAsyncResult;
-            DataReader localDataReaderObject;
-            uint loadAsyncResult;
+            byte[] statusCommand;
             byte[] readingbuffer;
-            byte Statues;
+            byte status;
             // Sends the three raw bytes as written, with no text encoding or line ending.
-            PrinterStatues = new byte[] { 0X1B, 0X21, 0X3F };
-            Length = PrinterStatues.Length;
-            storeAsyncResult = await store(PrinterStatues);
+            statusCommand = new byte[] { 0X1B, 0X21, 0X3F };
+            await store(statusCommand);
             // Blocks the calling thread for a fixed pause before reading. This wait is shorter
             // than the 1500 ms used by the other reads.
             System.Threading.Thread.Sleep(500);
@@ -454,14 +390,13 @@ namespace BRIBENO
             this._dataReader.InputStreamOptions = InputStreamOptions.Partial;
 
 
-            localDataReaderObject = _dataReader;
-            loadAsyncResult = await localDataReaderObject.LoadAsync(1024);
+            await this._dataReader.LoadAsync(1024);
 
-            readingbuffer = new byte[localDataReaderObject.UnconsumedBufferLength];
-            localDataReaderObject.ReadBytes(readingbuffer);
+            readingbuffer = new byte[this._dataReader.UnconsumedBufferLength];
+            this._dataReader.ReadBytes(readingbuffer);
             // Only the first reply byte is returned. An empty reply makes this index throw.
-            Statues = readingbuffer[0];
-            return Statues;
+            status = readingbuffer[0];
+            return status;
         }
 
     }

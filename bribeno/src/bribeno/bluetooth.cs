@@ -53,8 +53,6 @@ namespace bribeno
 		/// <param name="address">Address.</param>
 		public string openport (string address)
 		{
-			EAAccessory[] tmpacc = EAAccessoryManager.SharedAccessoryManager.ConnectedAccessories;
-
 			EAAccessoryManager manager = EAAccessoryManager.SharedAccessoryManager;
 			accessories = manager.ConnectedAccessories;
 
@@ -90,13 +88,11 @@ namespace bribeno
 		{
 
 			this._session.OutputStream.Close ();
-			// Unschedules with the string "kCFRunLoopDefaultMode", which names the same default
-			// mode openport scheduled with.
-			this._session.OutputStream.Unschedule (NSRunLoop.Current, "kCFRunLoopDefaultMode");
+			this._session.OutputStream.Unschedule (NSRunLoop.Current, NSRunLoop.NSDefaultRunLoopMode);
 			this._session.OutputStream.Delegate = null;
 			
 			this._session.InputStream.Close ();
-			this._session.InputStream.Unschedule (NSRunLoop.Current, "kCFRunLoopDefaultMode");
+			this._session.InputStream.Unschedule (NSRunLoop.Current, NSRunLoop.NSDefaultRunLoopMode);
 			this._session.InputStream.Delegate = null;
 
 			this._session.Dispose ();
@@ -112,11 +108,11 @@ namespace bribeno
 		{
 			Thread.Sleep (delay);
 			this._session.OutputStream.Close ();
-			this._session.OutputStream.Unschedule (NSRunLoop.Current, "kCFRunLoopDefaultMode");
+			this._session.OutputStream.Unschedule (NSRunLoop.Current, NSRunLoop.NSDefaultRunLoopMode);
 			this._session.OutputStream.Delegate = null;
 			
 			this._session.InputStream.Close ();
-			this._session.InputStream.Unschedule (NSRunLoop.Current, "kCFRunLoopDefaultMode");
+			this._session.InputStream.Unschedule (NSRunLoop.Current, NSRunLoop.NSDefaultRunLoopMode);
 			this._session.InputStream.Delegate = null;
 			
 			this._session.Dispose ();
@@ -197,12 +193,10 @@ namespace bribeno
 			if (this._session == null) {
 				return "-1";
 			} else {
-				byte[] buf = null;
-				
 				// Code page 950 is Big5. The runtime must provide this encoding; otherwise
 				// GetEncoding throws an exception that is not an IOException, so it is not caught
 				// here.
-				buf = System.Text.Encoding.GetEncoding (950).GetBytes (message);		//Big5
+				byte[] buf = System.Text.Encoding.GetEncoding (950).GetBytes (message);		//Big5
 				try {
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
 					if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
@@ -229,9 +223,7 @@ namespace bribeno
 			if (this._session == null) {
 				return "-1";
 			} else {
-				byte[] buf = null;
-				
-				buf = System.Text.Encoding.UTF8.GetBytes (message);				//UTF-8
+				byte[] buf = System.Text.Encoding.UTF8.GetBytes (message);				//UTF-8
 				try {
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
 					if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
@@ -294,8 +286,7 @@ namespace bribeno
 				return "-1";
 			}
 			
-			string tmpstr = string.Empty;
-			string commandstr_condition = "SIZE " + width + " mm, " + height + " mm";
+			string commandstr_size = "SIZE " + width + " mm, " + height + " mm";
 			string commandstr_speed = "SPEED " + speed;
 			string commandstr_density = "DENSITY " + density;
 			// If sensor is not 0 or 1, this stays empty and only a bare CR LF is sent in its
@@ -306,7 +297,7 @@ namespace bribeno
 			} else if (sensor == 1) { //Black Mark
 				commandstr_sensor = "BLINE " + sensor_distance + " mm, " + sensor_offset + " mm";
 			} 
-			tmpstr = commandstr_condition + CRLF + commandstr_speed + CRLF + commandstr_density + CRLF + commandstr_sensor + CRLF;
+			string tmpstr = commandstr_size + CRLF + commandstr_speed + CRLF + commandstr_density + CRLF + commandstr_sensor + CRLF;
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
@@ -402,7 +393,6 @@ namespace bribeno
 				return "-1";
 			}
 			
-			string tmpstr = string.Empty;
 			string barcode = "BARCODE ";
 			string command_x = x + "," + y;
 			string command_type = @"""" + type + @"""";
@@ -415,7 +405,7 @@ namespace bribeno
 			// field early.
 			string command_word = @"""" + word + @"""";
 			
-			tmpstr = barcode + command_x + " ," + command_type + " ," + command_height + " ," + command_human_readable + " ," + command_rotation + " ," + command_narrow + " ," + command_wide + " ," + command_word + CRLF;
+			string tmpstr = barcode + command_x + " ," + command_type + " ," + command_height + " ," + command_human_readable + " ," + command_rotation + " ," + command_narrow + " ," + command_wide + " ," + command_word + CRLF;
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
@@ -451,7 +441,6 @@ namespace bribeno
 				return "-1";
 			}
 			
-			string tmpstr = string.Empty;
 			string text = "TEXT ";
 			string command_x = x + "," + y;
 			string command_size = @"""" + size + @"""";
@@ -460,7 +449,7 @@ namespace bribeno
 			string command_y_multiplication = string.Empty + y_multiplication + string.Empty;
 			string command_word = @"""" + word + @"""";
 			
-			tmpstr = text + command_x + " ," + command_size + " ," + command_rotation + " ," + command_x_multiplication + " ," + command_y_multiplication + " ," + command_word + CRLF;
+			string tmpstr = text + command_x + " ," + command_size + " ," + command_rotation + " ," + command_x_multiplication + " ," + command_y_multiplication + " ," + command_word + CRLF;
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
@@ -475,7 +464,7 @@ namespace bribeno
 		}
 
 		/// <summary>
-		/// Print the imaage buffer.
+		/// Print the image buffer.
 		/// </summary>
 		/// <param name="quantity">Specifies how many labels to be printed.</param>
 		/// <param name="copy">Specifies the number of copies for printing.</param>
@@ -485,9 +474,8 @@ namespace bribeno
 				return "-1";
 			}
 			
-			string tmpstr = string.Empty;
 			// Example: (1,2) sends "PRINT 1, 2" followed by CR LF.
-			tmpstr = "PRINT " + quantity + ", " + copy + CRLF;
+			string tmpstr = "PRINT " + quantity + ", " + copy + CRLF;
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
@@ -508,8 +496,7 @@ namespace bribeno
 				return "-1";
 			}
 			
-			string tmpstr = string.Empty;
-			tmpstr = "FORMFEED" + CRLF;
+			string tmpstr = "FORMFEED" + CRLF;
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
@@ -531,8 +518,7 @@ namespace bribeno
 				return "-1";
 			}
 			
-			string tmpstr = string.Empty;
-			tmpstr = "SET TEAR OFF" + CRLF;
+			string tmpstr = "SET TEAR OFF" + CRLF;
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));

@@ -70,7 +70,6 @@ namespace bribeno
             // Encoding.ASCII replaces every character above 127 with '?'. For other bytes, use the
             // byte[] overloads.
             byte[] file = Encoding.ASCII.GetBytes(command);
-            byte[] CRLF_byte = Encoding.ASCII.GetBytes(CRLF);
             // The command and its CRLF go out in two separate Send calls. Another thread sending
             // on the shared socket in between could split a line.
             tempSocket.Send(file, file.Length, SocketFlags.None);
@@ -87,10 +86,6 @@ namespace bribeno
         }
         public void sendcommand(byte[] command)
         {
-
-            // This local copy hides the static CRLF_byte field but holds the same two bytes, 13
-            // and 10.
-            byte[] CRLF_byte = Encoding.ASCII.GetBytes(CRLF);
             tempSocket.Send(command, command.Length, SocketFlags.None);
             tempSocket.Send(CRLF_byte, CRLF_byte.Length, SocketFlags.None);
         }
@@ -152,27 +147,27 @@ namespace bribeno
             byte[] printerfont_byte = Encoding.ASCII.GetBytes(printerfont);
             tempSocket.Send(printerfont_byte, printerfont_byte.Length, SocketFlags.None);
         }
-        public void printlabel(int a, int b)
+        public void printlabel(int quantity, int copy)
         {
             // Both numbers are written in decimal as given, separated by ", ", with no range
             // check.
-            string print = "PRINT " + a + ", " + b + "\r\n";
+            string print = "PRINT " + quantity + ", " + copy + "\r\n";
 
             byte[] print_byte = Encoding.ASCII.GetBytes(print);
             tempSocket.Send(print_byte, print_byte.Length, SocketFlags.None);
         }
         public void formfeed()
         {
-            string cmdx = "FORMFEED\r\n";
-            byte[] cmd1 = Encoding.ASCII.GetBytes(cmdx);
-            tempSocket.Send(cmd1, cmd1.Length, SocketFlags.None);
+            string cmd = "FORMFEED\r\n";
+            byte[] cmdx = Encoding.ASCII.GetBytes(cmd);
+            tempSocket.Send(cmdx, cmdx.Length, SocketFlags.None);
         }
         public void nobackfeed()
         {
             // This is a single command line and is ended by its own CRLF.
-            string cmdx = "SET TEAR OFF\r\n";
-            byte[] cmd1 = Encoding.ASCII.GetBytes(cmdx);
-            tempSocket.Send(cmd1, cmd1.Length, SocketFlags.None);
+            string cmd = "SET TEAR OFF\r\n";
+            byte[] cmdx = Encoding.ASCII.GetBytes(cmd);
+            tempSocket.Send(cmdx, cmdx.Length, SocketFlags.None);
         }
         private void downloadpcx(string filename, string imagename)
         {
@@ -183,9 +178,9 @@ namespace bribeno
             // The byte count in this header is taken from the same array that is sent next. Keep
             // the header, the file bytes and the trailing CRLF in this order, with nothing sent
             // between them.
-            string download1 = "DOWNLOAD F,\"" + imagename + "\"," + filesize + ",";
-            byte[] download1_byte = Encoding.ASCII.GetBytes(download1);
-            tempSocket.Send(download1_byte, download1_byte.Length, SocketFlags.None);
+            string download = "DOWNLOAD F,\"" + imagename + "\"," + filesize + ",";
+            byte[] download_byte = Encoding.ASCII.GetBytes(download);
+            tempSocket.Send(download_byte, download_byte.Length, SocketFlags.None);
             tempSocket.Send(file, file.Length, SocketFlags.None);
             tempSocket.Send(CRLF_byte, CRLF_byte.Length, SocketFlags.None);
         }
@@ -193,9 +188,9 @@ namespace bribeno
         {
             byte[] file = File.ReadAllBytes(filename);
             long filesize = file.Length;
-            string download1 = "DOWNLOAD F,\"" + imagename + "\"," + filesize + ",";
-            byte[] download1_byte = Encoding.ASCII.GetBytes(download1);
-            tempSocket.Send(download1_byte, download1_byte.Length, SocketFlags.None);
+            string download = "DOWNLOAD F,\"" + imagename + "\"," + filesize + ",";
+            byte[] download_byte = Encoding.ASCII.GetBytes(download);
+            tempSocket.Send(download_byte, download_byte.Length, SocketFlags.None);
             tempSocket.Send(file, file.Length, SocketFlags.None);
             tempSocket.Send(CRLF_byte, CRLF_byte.Length, SocketFlags.None);
         }
@@ -825,8 +820,8 @@ namespace bribeno
             int msgLen = 0;
             string msgString = string.Empty;
             // Unlike the ~! queries, this command is a text line and is sent with CRLF.
-            string cmd1 = "OUT _SERIAL$" + CRLF;
-            byte[] cmdx = Encoding.ASCII.GetBytes(cmd1);
+            string cmd = "OUT _SERIAL$" + CRLF;
+            byte[] cmdx = Encoding.ASCII.GetBytes(cmd);
             if (tempSocket.Connected)
             {
                 tempSocket.Send(cmdx, cmdx.Length, SocketFlags.None);
@@ -862,8 +857,8 @@ namespace bribeno
             byte[] buf = new byte[256];
             int msgLen = 0;
             string msgString = string.Empty;
-            string cmd1 = "OUT _SERIAL$" + CRLF;
-            byte[] cmdx = Encoding.ASCII.GetBytes(cmd1);
+            string cmd = "OUT _SERIAL$" + CRLF;
+            byte[] cmdx = Encoding.ASCII.GetBytes(cmd);
             if (tempSocket.Connected)
             {
                 tempSocket.Send(cmdx, cmdx.Length, SocketFlags.None);
