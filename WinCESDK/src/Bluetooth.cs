@@ -131,11 +131,11 @@ namespace WinCESDK
             // is unchanged.
             if (sensor == 0)
             {
-                printer_sensor = "GAP " + sensor_distance + " mm, " + sensor_offset + " mm"; ;
+                printer_sensor = "GAP " + sensor_distance + " mm, " + sensor_offset + " mm";
             }
             else if (sensor == 1)
             {
-                printer_sensor = "BLINE " + sensor_distance + " mm, " + sensor_offset + " mm"; ;
+                printer_sensor = "BLINE " + sensor_distance + " mm, " + sensor_offset + " mm";
             }
             // The resulting command looks like "SIZE 4 mm, 2 mm\nSPEED 4\nDENSITY 8\nGAP 2 mm, 0
             // mm\n" for width 4, height 2, speed 4, density 8, sensor 0, distance 2 and offset 0.
@@ -328,11 +328,10 @@ namespace WinCESDK
         public void sendcommand(byte[] message)
         {
             // The caller's array is written exactly as passed, with nothing appended.
-            byte[] writeBuffer = message;
             int bufferlength = message.Length;
             try
             {
-                this.StreamOut.Write(writeBuffer, 0, bufferlength);
+                this.StreamOut.Write(message, 0, bufferlength);
             }
             catch (Exception ex)
             {
@@ -444,9 +443,6 @@ namespace WinCESDK
             string sFileInfo = "";
             byte[] sFileInfoCmd = null;
 
-            // get file information
-            System.IO.FileInfo FileInfo = new System.IO.FileInfo(sourceFullFilePathWithFileName);
-
             // open file
             System.IO.FileStream Stream = System.IO.File.OpenRead(sourceFullFilePathWithFileName);
 
@@ -471,7 +467,7 @@ namespace WinCESDK
             byte[] byteFileInfo = System.Text.Encoding.Default.GetBytes(sFileInfo);
 
             // set buffer length
-            length += (int)byteFileInfo.Length;
+            length += byteFileInfo.Length;
                                                            
             // set sFileInfoCmd
             sFileInfoCmd = new byte[length];
@@ -496,15 +492,8 @@ namespace WinCESDK
         // send img function
         public void sendfile(string path)
         {
-            string sCmd = "F,";
-
             byte[] data = null;     // To store file content
             int length = 0;   // To store buffer length
-            string sFileInfo = "";
-            byte[] sFileInfoCmd = null;
-
-            // get file information
-            System.IO.FileInfo FileInfo = new System.IO.FileInfo(path);
 
             // open file
             System.IO.FileStream Stream = System.IO.File.OpenRead(path);
@@ -913,7 +902,7 @@ namespace WinCESDK
         {
             // This query starts with 0x7E, not the 0x1B used by the status queries. The reply is
             // read the same way, as text padded with NULs.
-            byte[] StatusCommand = new byte[] { (byte)0x7E, 0x21, 0x40 };
+            byte[] StatusCommand = new byte[] { 0x7E, 0x21, 0x40 };
             byte[] Buffer = new byte[1024];
             int ReadCount = 0;
             int WriteCount = 0;
@@ -949,7 +938,7 @@ namespace WinCESDK
         // overload Printer_Mileage()
         private string Printer_Mileage(int delay)
         {
-            byte[] StatusCommand = new byte[] { (byte)0x7E, 0x21, 0x40 };
+            byte[] StatusCommand = new byte[] { 0x7E, 0x21, 0x40 };
             byte[] Buffer = new byte[1024];
             int ReadCount = 0;
             int WriteCount = 0;
@@ -984,7 +973,7 @@ namespace WinCESDK
         // Printer_Memory
         private string Printer_Memory()
         {
-            byte[] StatusCommand = new byte[] { (byte)0x7E, 0x21, 0x41 };
+            byte[] StatusCommand = new byte[] { 0x7E, 0x21, 0x41 };
             byte[] Buffer = new byte[1024];
             int ReadCount = 0;
             int WriteCount = 0;
@@ -1018,7 +1007,7 @@ namespace WinCESDK
         // overload Printer_Memory(int delay)
         private string Printer_Memory(int delay)
         {
-            byte[] StatusCommand = new byte[] { (byte)0x7E, 0x21, 0x41 };
+            byte[] StatusCommand = new byte[] { 0x7E, 0x21, 0x41 };
             byte[] Buffer = new byte[1024];
             int ReadCount = 0;
             int WriteCount = 0;
@@ -1052,7 +1041,7 @@ namespace WinCESDK
         // Printer_Files
         private string Printer_Files()
         {
-            byte[] StatusCommand = new byte[] { (byte)0x7E, 0x21, 0x46 };
+            byte[] StatusCommand = new byte[] { 0x7E, 0x21, 0x46 };
             byte[] Buffer = new byte[1024];
             int ReadCount = 0;
             int WriteCount = 0;
@@ -1086,7 +1075,7 @@ namespace WinCESDK
         // overload Printer_Files(int delay)
         private string Printer_Files(int delay)
         {
-            byte[] StatusCommand = new byte[] { (byte)0x7E, 0x21, 0x46 };
+            byte[] StatusCommand = new byte[] { 0x7E, 0x21, 0x46 };
             byte[] Buffer = new byte[1024];
             int ReadCount = 0;
             int WriteCount = 0;
@@ -1120,7 +1109,7 @@ namespace WinCESDK
         // Printer_Codepage
         private string Printer_Codepage()
         {
-            byte[] StatusCommand = new byte[] { (byte)0x7E, 0x21, 0x49 };
+            byte[] StatusCommand = new byte[] { 0x7E, 0x21, 0x49 };
             byte[] Buffer = new byte[1024];
             int ReadCount = 0;
             int WriteCount = 0;
@@ -1154,7 +1143,7 @@ namespace WinCESDK
         // overload Printer_Codepage(int delay)
         private string Printer_Codepage(int delay)
         {
-            byte[] StatusCommand = new byte[] { (byte)0x7E, 0x21, 0x49 };
+            byte[] StatusCommand = new byte[] { 0x7E, 0x21, 0x49 };
             byte[] Buffer = new byte[1024];
             int ReadCount = 0;
             int WriteCount = 0;
@@ -1188,7 +1177,7 @@ namespace WinCESDK
         // Printer_Name
         private string Printer_Name()
         {
-            byte[] StatusCommand = new byte[] { (byte)0x7E, 0x21, 0x54 };
+            byte[] StatusCommand = new byte[] { 0x7E, 0x21, 0x54 };
             byte[] Buffer = new byte[1024];
             int ReadCount = 0;
             int WriteCount = 0;
@@ -1222,7 +1211,7 @@ namespace WinCESDK
         // overload Printer_Name(int delay)
         private string Printer_Name(int delay)
         {
-            byte[] StatusCommand = new byte[] { (byte)0x7E, 0x21, 0x54 };
+            byte[] StatusCommand = new byte[] { 0x7E, 0x21, 0x54 };
             byte[] Buffer = new byte[1024];
             int ReadCount = 0;
             int WriteCount = 0;

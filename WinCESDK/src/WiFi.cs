@@ -197,34 +197,34 @@ namespace WinCESDK
         public void setup(int width, int height, int speed, int density, int sensor, int sensor_distance, int sensor_offset)
         {
             String szbuf;
-            String tmpString_One, tmpString_Two, tmpString_Three, tmpString_Four;
+            String pagesize, printer_speed, printer_density, printer_sensor;
 
 
             szbuf = "";
-            tmpString_One = "SIZE " + width + " mm, " + height + " mm";
-            tmpString_Two = "SPEED " + speed;
-            tmpString_Three = "DENSITY " + density;
+            pagesize = "SIZE " + width + " mm, " + height + " mm";
+            printer_speed = "SPEED " + speed;
+            printer_density = "DENSITY " + density;
 
-            tmpString_Four = "";
+            printer_sensor = "";
             // 0 and 1 emit a gap or black-mark line, and 3 (continuous stock) a gap of 0 mm. Any
-            // other value leaves tmpString_Four empty, and an empty line is sent in its place.
+            // other value leaves printer_sensor empty, and an empty line is sent in its place.
             if (sensor == 0)
             {
-                tmpString_Four = "GAP " + sensor_distance + " mm, " + sensor_offset + " mm";
+                printer_sensor = "GAP " + sensor_distance + " mm, " + sensor_offset + " mm";
             }
             else if (sensor == 1)
             {
-                tmpString_Four = "BLINE " + sensor_distance + " mm, " + sensor_offset + " mm";
+                printer_sensor = "BLINE " + sensor_distance + " mm, " + sensor_offset + " mm";
             }
             else if (sensor == 3)
             {
-                tmpString_Four = "GAP 0 mm, 0 mm";
+                printer_sensor = "GAP 0 mm, 0 mm";
             }
 
             // Example: setup(100, 50, 4, 8, 0, 3, 0) sends "SIZE 100 mm, 50 mm\nSPEED 4\nDENSITY
             // 8\nGAP 3 mm, 0 mm\n". All four lines go in one Send, so the printer receives them in
             // this order.
-            szbuf = tmpString_One + "\n" + tmpString_Two + "\n" + tmpString_Three + "\n" + tmpString_Four + "\n";
+            szbuf = pagesize + "\n" + printer_speed + "\n" + printer_density + "\n" + printer_sensor + "\n";
 
 
 
@@ -291,20 +291,20 @@ namespace WinCESDK
         public void barcode(int x, int y, string type, int height, int human_readable, int rotation, int narrow, int wide, string stringinput)
         {
             string szbuf = "";
-            string tmpString_oneAll = "BARCODE ";
-            string tmpString_one = x + "," + y;
-            string tmpString_two = "\"" + type + "\"";
-            string tmpString_three = "" + height + "";
-            string tmpString_four = "" + human_readable + "";
-            string tmpString_five = "" + rotation + "";
-            string tmpString_six = "" + narrow + "";
-            string tmpString_seven = "" + wide + "";
-            string tmpString_eight = "\"" + stringinput + "\"";
+            string printer_msg = "BARCODE ";
+            string locate_x_y = x + "," + y;
+            string barcode_type = "\"" + type + "\"";
+            string barcode_height = "" + height + "";
+            string barcode_human = "" + human_readable + "";
+            string barcode_rotation = "" + rotation + "";
+            string barcode_narrow = "" + narrow + "";
+            string barcode_wide = "" + wide + "";
+            string barcode_string = "\"" + stringinput + "\"";
 
             // Fields are joined with " ," in the order the BARCODE command expects. Example:
             // barcode(10, 20, "128", 50, 1, 0, 2, 2, "ABC") sends BARCODE 10,20 ,"128" ,50 ,1 ,0
             // ,2 ,2 ,"ABC" followed by "\n". The type and the text are the only quoted fields.
-            szbuf = tmpString_oneAll + tmpString_one + " ," + tmpString_two + " ," + tmpString_three + " ," + tmpString_four + " ," + tmpString_five + " ," + tmpString_six + " ," + tmpString_seven + " ," + tmpString_eight + "\n";
+            szbuf = printer_msg + locate_x_y + " ," + barcode_type + " ," + barcode_height + " ," + barcode_human + " ," + barcode_rotation + " ," + barcode_narrow + " ," + barcode_wide + " ," + barcode_string + "\n";
 
             byte[] message = Encoding.Default.GetBytes(szbuf);
             Int32 bytecount = message.Length;
@@ -326,17 +326,17 @@ namespace WinCESDK
         public void printerfont(int x, int y, string size, int rotation, int x_multiplication, int y_multiplication, string stringinput)
         {
             string szbuf = "";
-            string tmpString_oneAll = "TEXT ";
-            string tmpString_one = x + "," + y;
-            string tmpString_two = "\"" + size + "\"";
-            string tmpString_three = "" + rotation + "";
-            string tmpString_four = "" + x_multiplication + "";
-            string tmpString_five = "" + y_multiplication + "";
-            string tmpString_six = "\"" + stringinput + "\"";
+            string printer_msg = "TEXT ";
+            string locate_x_y = x + "," + y;
+            string text_size = "\"" + size + "\"";
+            string text_rotation = "" + rotation + "";
+            string text_xmul = "" + x_multiplication + "";
+            string text_ymul = "" + y_multiplication + "";
+            string text_string = "\"" + stringinput + "\"";
 
             // Example: printerfont(10, 20, "3", 0, 1, 1, "Hi") sends TEXT 10,20 ,"3" ,0 ,1 ,1
             // ,"Hi" followed by "\n".
-            szbuf = tmpString_oneAll + tmpString_one + " ," + tmpString_two + " ," + tmpString_three + " ," + tmpString_four + " ," + tmpString_five + " ," + tmpString_six + "\n";
+            szbuf = printer_msg + locate_x_y + " ," + text_size + " ," + text_rotation + " ," + text_xmul + " ," + text_ymul + " ," + text_string + "\n";
 
             byte[] message = Encoding.Default.GetBytes(szbuf);
             Int32 bytecount = message.Length;
@@ -353,15 +353,15 @@ namespace WinCESDK
         public void printerfont_big5(int x, int y, string size, int rotation, int x_multiplication, int y_multiplication, string stringinput)
         {
             string szbuf = "";
-            string tmpString_oneAll = "TEXT ";
-            string tmpString_one = x + "," + y;
-            string tmpString_two = "\"" + size + "\"";
-            string tmpString_three = "" + rotation + "";
-            string tmpString_four = "" + x_multiplication + "";
-            string tmpString_five = "" + y_multiplication + "";
-            string tmpString_six = "\"" + stringinput + "\"";
+            string printer_msg = "TEXT ";
+            string locate_x_y = x + "," + y;
+            string text_size = "\"" + size + "\"";
+            string text_rotation = "" + rotation + "";
+            string text_xmul = "" + x_multiplication + "";
+            string text_ymul = "" + y_multiplication + "";
+            string text_string = "\"" + stringinput + "\"";
 
-            szbuf = tmpString_oneAll + tmpString_one + " ," + tmpString_two + " ," + tmpString_three + " ," + tmpString_four + " ," + tmpString_five + " ," + tmpString_six + "\n";
+            szbuf = printer_msg + locate_x_y + " ," + text_size + " ," + text_rotation + " ," + text_xmul + " ," + text_ymul + " ," + text_string + "\n";
 
             // The whole line, keyword included, is encoded as Big5. The ASCII part comes out
             // byte-for-byte the same, so only the quoted text changes bytes. The printer must be
@@ -381,15 +381,15 @@ namespace WinCESDK
         public void printerfont_gb2312(int x, int y, string size, int rotation, int x_multiplication, int y_multiplication, string stringinput)
         {
             string szbuf = "";
-            string tmpString_oneAll = "TEXT ";
-            string tmpString_one = x + "," + y;
-            string tmpString_two = "\"" + size + "\"";
-            string tmpString_three = "" + rotation + "";
-            string tmpString_four = "" + x_multiplication + "";
-            string tmpString_five = "" + y_multiplication + "";
-            string tmpString_six = "\"" + stringinput + "\"";
+            string printer_msg = "TEXT ";
+            string locate_x_y = x + "," + y;
+            string text_size = "\"" + size + "\"";
+            string text_rotation = "" + rotation + "";
+            string text_xmul = "" + x_multiplication + "";
+            string text_ymul = "" + y_multiplication + "";
+            string text_string = "\"" + stringinput + "\"";
 
-            szbuf = tmpString_oneAll + tmpString_one + " ," + tmpString_two + " ," + tmpString_three + " ," + tmpString_four + " ," + tmpString_five + " ," + tmpString_six + "\n";
+            szbuf = printer_msg + locate_x_y + " ," + text_size + " ," + text_rotation + " ," + text_xmul + " ," + text_ymul + " ," + text_string + "\n";
 
             // Same as the Big5 variant but with GB2312. The device must support the "gb2312"
             // encoding name or GetEncoding throws before anything is sent.
@@ -408,15 +408,15 @@ namespace WinCESDK
         public void printerfont_utf8(int x, int y, string size, int rotation, int x_multiplication, int y_multiplication, string stringinput)
         {
             string szbuf = "";
-            string tmpString_oneAll = "TEXT ";
-            string tmpString_one = x + "," + y;
-            string tmpString_two = "\"" + size + "\"";
-            string tmpString_three = "" + rotation + "";
-            string tmpString_four = "" + x_multiplication + "";
-            string tmpString_five = "" + y_multiplication + "";
-            string tmpString_six = "\"" + stringinput + "\"";
+            string printer_msg = "TEXT ";
+            string locate_x_y = x + "," + y;
+            string text_size = "\"" + size + "\"";
+            string text_rotation = "" + rotation + "";
+            string text_xmul = "" + x_multiplication + "";
+            string text_ymul = "" + y_multiplication + "";
+            string text_string = "\"" + stringinput + "\"";
 
-            szbuf = tmpString_oneAll + tmpString_one + " ," + tmpString_two + " ," + tmpString_three + " ," + tmpString_four + " ," + tmpString_five + " ," + tmpString_six + "\n";
+            szbuf = printer_msg + locate_x_y + " ," + text_size + " ," + text_rotation + " ," + text_xmul + " ," + text_ymul + " ," + text_string + "\n";
 
             // UTF-8 is multibyte for non-ASCII, so bytecount is taken from the encoded array, not
             // from the string length.
@@ -441,12 +441,11 @@ namespace WinCESDK
         {
             // The bytes are sent unchanged. The caller must add the trailing "\n" and any payload
             // exactly as the printer expects.
-            byte[] message2 = message;
             Int32 bytecount = message.Length;
 
             try
             {
-                client.Send(message2, 0, bytecount, SocketFlags.None);
+                client.Send(message, 0, bytecount, SocketFlags.None);
             }
             catch (Exception e)
             {
@@ -456,10 +455,9 @@ namespace WinCESDK
 
         public void sendcommand(string message)
         {
-            string mailString = message;
             // This overload encodes the same way as sendcommand_utf8; the caller supplies the
             // terminating "\n".
-            byte[] message2 = System.Text.Encoding.UTF8.GetBytes(mailString);
+            byte[] message2 = System.Text.Encoding.UTF8.GetBytes(message);
             Int32 bytecount = message2.Length;
 
             try
@@ -473,10 +471,9 @@ namespace WinCESDK
         }
         public void sendcommand_big5(string message)
         {
-            string mailString = message;
             // Non-ASCII text is sent as Big5 bytes. Characters Big5 cannot represent are replaced
             // by the encoder's fallback before sending.
-            byte[] message2 = System.Text.Encoding.GetEncoding("big5").GetBytes(mailString);
+            byte[] message2 = System.Text.Encoding.GetEncoding("big5").GetBytes(message);
             Int32 bytecount = message2.Length;
 
             try
@@ -490,8 +487,7 @@ namespace WinCESDK
         }
         public void sendcommand_gb2312(string message)
         {
-            string mailString = message;
-            byte[] message2 = System.Text.Encoding.GetEncoding("gb2312").GetBytes(mailString);
+            byte[] message2 = System.Text.Encoding.GetEncoding("gb2312").GetBytes(message);
             Int32 bytecount = message2.Length;
 
             try
@@ -505,8 +501,7 @@ namespace WinCESDK
         }
         public void sendcommand_utf8(string message)
         {
-            string mailString = message;
-            byte[] message2 = System.Text.Encoding.UTF8.GetBytes(mailString);
+            byte[] message2 = System.Text.Encoding.UTF8.GetBytes(message);
             Int32 bytecount = message2.Length;
 
             try
@@ -578,8 +573,6 @@ namespace WinCESDK
             byte[] tmpHead = null;
 
             // 讀入檔案
-            System.IO.FileInfo TestFile = new System.IO.FileInfo(sourceFullFilePathWithFileName);
-
             // The file is read in full into memory before anything is sent. A missing path throws
             // here and nothing reaches the printer.
             System.IO.FileStream fs = System.IO.File.OpenRead(sourceFullFilePathWithFileName);
@@ -614,15 +607,10 @@ namespace WinCESDK
         /// <returns></returns>
         public void sendfile(String path)
         {
-            String szbuf = "F,";
             byte[] message = null;
             int bytecount = 0;
-            String tmpCMD = "";
-            byte[] tmpHead = null;
 
             // 讀入檔案
-            System.IO.FileInfo TestFile = new System.IO.FileInfo(path);
-
             // Unlike downloadfile, no header is added. The file must already contain valid
             // commands and is sent as is.
             System.IO.FileStream fs = System.IO.File.OpenRead(path);
@@ -648,14 +636,14 @@ namespace WinCESDK
         public void putbmp(int x, int y, string filename)
         {
             string szbuf = "";
-            string tmpString_oneAll = "PUTBMP ";
-            string tmpString_one = x + ",";
-            string tmpString_two = y + ",";
-            string tmpString_three = "\"" + filename + "\"\n";
+            string printer_msg = "PUTBMP ";
+            string locate_x = x + ",";
+            string locate_y = y + ",";
+            string file_string = "\"" + filename + "\"\n";
 
             // No spaces between the fields; the printer reads PUTBMP x,y,"name". The name must
             // match a file already stored in the printer, for example one sent by downloadfile.
-            szbuf = tmpString_oneAll + tmpString_one + tmpString_two + tmpString_three;
+            szbuf = printer_msg + locate_x + locate_y + file_string;
 
             byte[] message = Encoding.Default.GetBytes(szbuf);
             Int32 bytecount = message.Length;
@@ -680,13 +668,13 @@ namespace WinCESDK
         public void putpcx(int x, int y, string filename)
         {
             string szbuf = "";
-            string tmpString_oneAll = "PUTPCX ";
-            string tmpString_one = x + ",";
-            string tmpString_two = y + ",";
-            string tmpString_three = "\"" + filename + "\"\n";
+            string printer_msg = "PUTPCX ";
+            string locate_x = x + ",";
+            string locate_y = y + ",";
+            string file_string = "\"" + filename + "\"\n";
 
             // Same layout as putbmp: PUTPCX x,y,"name" followed by "\n".
-            szbuf = tmpString_oneAll + tmpString_one + tmpString_two + tmpString_three;
+            szbuf = printer_msg + locate_x + locate_y + file_string;
 
             byte[] message = Encoding.Default.GetBytes(szbuf);
             Int32 bytecount = message.Length;
