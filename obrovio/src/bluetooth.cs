@@ -399,11 +399,11 @@ namespace obrovio
 			// Only type and word are wrapped in double quotes; the numeric fields are sent as bare
 			// decimal text.
 			string t = "\"" + type + "\"";
-			string h = string.Concat(height)??"";
-			string hr = string.Concat(human_readable)??"";
-			string r = string.Concat(rotation)??"";
-			string n = string.Concat(narrow)??"";
-			string w = string.Concat(wide)??"";
+			string h = string.Concat(height);
+			string hr = string.Concat(human_readable);
+			string r = string.Concat(rotation);
+			string n = string.Concat(narrow);
+			string w = string.Concat(wide);
 			string d = "\"" + word + "\"";
 			
 			// Fields are joined with a space before each comma, and x and y are joined by a plain
@@ -435,9 +435,9 @@ namespace obrovio
 			string s ="TEXT ";
 			string xy = string.Concat(x,",",y);
 			string si = "\"" + size + "\"";
-			string r = string.Concat(rotation) ?? "";
-			string xm =string.Concat(x_multiplication) ?? "";
-			string ym = string.Concat(y_multiplication) ?? "";
+			string r = string.Concat(rotation);
+			string xm =string.Concat(x_multiplication);
+			string ym = string.Concat(y_multiplication);
 			string d = "\"" + word + "\"";
 			
 			config = s+xy+" ,"+si+" ,"+r+" ,"+xm+" ,"+ym+" ,"+d+"\r\n";
@@ -525,7 +525,6 @@ namespace obrovio
 		public String printername ()
 		{
 			string id = "~!T";
-			byte[] id_buffer =new byte [8];
 			byte[] msgBuffer = System.Text.Encoding.UTF8.GetBytes(id);
 			// A fresh zeroed buffer ensures bytes from an earlier reply cannot appear in this one.
 			readBuf = new byte[1024];
@@ -581,7 +580,6 @@ namespace obrovio
 				// The buffer is sized from Available(), which gives the number of bytes the file
 				// stream reports as readable without blocking.
 				byte[] send_filebuffer =new  byte[read_file.Available()];
-				int[] unsigned_filebuffer =new  int[send_filebuffer.Length];
 				// Read fills the buffer from the start on each pass and the loop ends when Read
 				// returns -1 at end of file, or 0 for an empty file. The file is closed before the
 				// write, so a failed write does not leave it open.
@@ -611,7 +609,6 @@ namespace obrovio
 			try{
 				FileInputStream read_file = new FileInputStream("/sdcard/Download/"+filename);
 				byte[] send_filebuffer =new  byte[read_file.Available()];
-				int[] unsigned_filebuffer =new  int[send_filebuffer.Length];
 				// The byte count written into the header comes from the buffer length, so it
 				// matches exactly the number of data bytes written next.
 				string download = "DOWNLOAD F,\"" + filename + "\"," + send_filebuffer.Length + "," ;
@@ -642,7 +639,6 @@ namespace obrovio
 			try{
 				FileInputStream read_file = new FileInputStream("/sdcard/Download/"+filename);
 				byte[] send_filebuffer = new byte[read_file.Available()];
-				int[] unsigned_filebuffer = new int[send_filebuffer.Length];
 				// Example: a 3000-byte "mark.bmp" produces DOWNLOAD F,"mark.bmp",3000, followed by
 				// its 3000 bytes.
 				string download = "DOWNLOAD F,\"" + filename + "\"," + send_filebuffer.Length + ",";
@@ -672,7 +668,6 @@ namespace obrovio
 			try{
 				FileInputStream read_file = new FileInputStream("/sdcard/Download/"+filename);
 				byte[] send_filebuffer = new byte[read_file.Available()];
-				int[] unsigned_filebuffer = new int[send_filebuffer.Length];
 				string download = "DOWNLOAD F,\"" + filename + "\"," + send_filebuffer.Length + "," ;
 				byte[] msgBuffer =System.Text.Encoding.Default.GetBytes(download);
 				while((read_file.Read(send_filebuffer)) > 0)
@@ -726,7 +721,7 @@ namespace obrovio
 			{
 				// Every bit starts at 1, so white and padding bits stay 1 and only black pixels
 				// are flipped to 0 below.
-				source_buffer[i] = (byte)(0xFF);
+				source_buffer[i] = 0xFF;
 			}
 			for (int j = 0; j < row_length; j++)
 			{
@@ -776,7 +771,6 @@ namespace obrovio
 			string y = System.Convert.ToString(y_coordinates);
 			string mode =System.Convert.ToString((binary.Width + 7) / 8);
 			string h =System.Convert.ToString( binary.Height);
-			string c =System.Convert.ToString( 0);
 			// Field order here is width in bytes, height, x, y, separated by spaces, with a
 			// trailing space before the hex data.
 			string command = "EG "+mode+" "+h+" "+x+" "+y+" " ;
@@ -788,7 +782,7 @@ namespace obrovio
 			{
 				// Every bit starts at 0, so white and padding bits stay 0 and black pixels are set
 				// to 1 by the XOR below.
-				source_buffer[i] = (byte)(0x00);
+				source_buffer[i] = 0x00;
 			}
 			for (int j = 0; j < row_length; j++)
 			{
@@ -873,7 +867,7 @@ namespace obrovio
 					// Weighted luminance with the threshold at 127: for red 200, green 100, blue
 					// 50 the value is 60 + 59 + 5.5 = 124.5, truncated to 124, so the pixel
 					// becomes black.
-					int gray = (int)((float)red * 0.3 + (float)green * 0.59 + (float)blue * 0.11);
+					int gray = (int)(red * 0.3 + green * 0.59 + blue * 0.11);
 					if (gray <= 127)
 					{
 						gray = 0;
@@ -896,7 +890,6 @@ namespace obrovio
 		public String printername (int delay)
 		{
 			string id = "~!T";
-			byte[] id_buffer =new byte [8];
 			byte[] msgBuffer = System.Text.Encoding.UTF8.GetBytes(id);
 			readBuf = new byte[1024];
 			int bytes = 0;
@@ -937,7 +930,6 @@ namespace obrovio
 		public String printermemory ()
 		{
 			string memory = "~!A";
-			byte[] memory_buffer= new byte[8];
 			byte[] msgBuffer =System.Text.Encoding.UTF8.GetBytes(memory);
 			readBuf = new byte[1024];
 			int bytes = 0;
@@ -977,7 +969,6 @@ namespace obrovio
 		public String printermemory (int delay)
 		{
 			string memory = "~!A";
-			byte[] memory_buffer =new byte [8];
 			byte[] msgBuffer = System.Text.Encoding.UTF8.GetBytes(memory);
 			readBuf = new byte[1024];
 			int bytes = 0;
@@ -1017,23 +1008,22 @@ namespace obrovio
 		/// </summary>
 		public String printermileage ()
 		{
-			string memory = "~!@";
-			byte[] memory_buffer =new byte [8];
-			byte[] msgBuffer = System.Text.Encoding.UTF8.GetBytes(memory);
+			string mileage = "~!@";
+			byte[] msgBuffer = System.Text.Encoding.UTF8.GetBytes(mileage);
 			readBuf = new byte[1024];
 			int bytes = 0;
 			int begin = 0;
-			string return_memory;
+			string return_mileage;
 			if(OutStream == null || InStream == null){
-				return_memory = "-1"; 
+				return_mileage = "-1"; 
 			}
 			else{
 				try{
 					OutStream.Write(msgBuffer, 0, msgBuffer.Length);
 				}
 				catch (IOException ex1){
-					return_memory = "-1"; 
-					return return_memory;
+					return_mileage = "-1"; 
+					return return_mileage;
 				}
 				Thread.Sleep(1000);
 				while(true){
@@ -1041,15 +1031,15 @@ namespace obrovio
 						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
-						return_memory = "-1"; 
+						return_mileage = "-1"; 
 						break;
 					}
 					string k = System.Text.Encoding.Default.GetString(readBuf);
-					return_memory = k;  
+					return_mileage = k;  
 					break;
 				}
 			}
-			return return_memory;
+			return return_mileage;
 		}
 
 		/// <summary>
@@ -1057,23 +1047,22 @@ namespace obrovio
 		/// </summary>
 		public String printermileage (int delay)
 		{
-			string memory = "~!@";
-			byte[] memory_buffer =new byte [8];
-			byte[] msgBuffer = System.Text.Encoding.UTF8.GetBytes(memory);
+			string mileage = "~!@";
+			byte[] msgBuffer = System.Text.Encoding.UTF8.GetBytes(mileage);
 			readBuf = new byte[1024];
 			int bytes = 0;
 			int begin = 0;
-			string return_memory ;
+			string return_mileage ;
 			if(OutStream == null || InStream == null){
-				return_memory = "-1"; 
+				return_mileage = "-1"; 
 			}
 			else{
 				try{
 					OutStream.Write(msgBuffer, 0, msgBuffer.Length);
 				}
 				catch (IOException ex1){
-					return_memory = "-1"; 
-					return return_memory;
+					return_mileage = "-1"; 
+					return return_mileage;
 				}
 				Thread.Sleep(delay);
 				while(true){
@@ -1081,15 +1070,15 @@ namespace obrovio
 						bytes = InStream.Read(readBuf, begin, buffer.Length);
 					} 
 					catch (IOException ex2){
-						return_memory = "-1"; 
+						return_mileage = "-1"; 
 						break;
 					}
 					string k = System.Text.Encoding.Default.GetString(readBuf);
-					return_memory = k;  
+					return_mileage = k;  
 					break;
 				}
 			}
-			return return_memory;
+			return return_mileage;
 		}
 
 		/// <summary>
@@ -1099,7 +1088,6 @@ namespace obrovio
 		public String printercodepage ()
 		{
 			string codepage = "~!I";
-			byte[] codepage_buffer =new byte [8];
 			byte[] msgBuffer = System.Text.Encoding.UTF8.GetBytes(codepage);
 			readBuf = new byte[1024];
 			int bytes = 0;
@@ -1139,7 +1127,6 @@ namespace obrovio
 		public String printercodepage (int delay)
 		{
 			string codepage = "~!I";
-			byte[] codepage_buffer =new byte [8];
 			byte[] msgBuffer = System.Text.Encoding.UTF8.GetBytes(codepage);
 			readBuf = new byte[1024];
 			int bytes = 0;
@@ -1180,7 +1167,6 @@ namespace obrovio
 		public String printerfile ()
 		{
 			string file = "~!F";
-			byte[] file_buffer =new byte [8];
 			byte[] msgBuffer = System.Text.Encoding.UTF8.GetBytes(file);
 			readBuf = new byte[1024];
 			int bytes = 0;
@@ -1220,7 +1206,6 @@ namespace obrovio
 		public String printerfile (int delay)
 		{
 			string file = "~!F";
-			byte[] file_buffer =new byte [8];
 			byte[] msgBuffer = System.Text.Encoding.UTF8.GetBytes(file);
 			readBuf = new byte[1024];
 			int bytes = 0;
@@ -1362,7 +1347,7 @@ namespace obrovio
 					{
 						return_status = "20";
 					}
-					else if (readBuf[0] == (byte)0x80)
+					else if (readBuf[0] == 0x80)
 					{
 						return_status = "80";
 					}
@@ -1461,7 +1446,7 @@ namespace obrovio
 					{
 						return_status = "20";
 					}
-					else if (readBuf[0] == (byte)0x80)
+					else if (readBuf[0] == 0x80)
 					{
 						return_status = "80";
 					}
@@ -1558,7 +1543,7 @@ namespace obrovio
 					{
 						return_query = "20";
 					}
-					else if (readBuf[0] == (byte)0x80)
+					else if (readBuf[0] == 0x80)
 					{
 						return_query = "80";
 					}
@@ -1654,7 +1639,7 @@ namespace obrovio
 					{
 						return_query = "20";
 					}
-					else if (readBuf[0] == (byte)0x80)
+					else if (readBuf[0] == 0x80)
 					{
 						return_query = "80";
 					}
