@@ -77,6 +77,18 @@ namespace BRIBENO
             }
         }
 
+        /// <summary>
+        /// Receives into data, waiting up to wait ms for a receive that goes pending; the reply is
+        /// then read from ReceiveEventArg.
+        /// </summary>
+        private void receive(byte[] data, int wait)
+        {
+            if (!receiving)
+                ReceiveEventArg.SetBuffer(data, 0, data.Length);
+            bool pending = receiving || client.ReceiveAsync(ReceiveEventArg);
+            receiving = pending && !receiveDone.WaitOne(wait);
+        }
+
         public void closeport()
         {
             // Closes the shared static socket. Calling this before openport throws on the null
@@ -324,12 +336,7 @@ namespace BRIBENO
                 clientDone.WaitOne(1500);
                 Thread.Sleep(2500);
                 byte[] data = new byte[1024];
-                if (!receiving)
-                    ReceiveEventArg.SetBuffer(data, 0, data.Length);
-                // A receive that goes pending is waited on as long as the send, and the reply is
-                // then read from ReceiveEventArg.
-                bool pending = receiving || client.ReceiveAsync(ReceiveEventArg); // Do operations
-                receiving = pending && !receiveDone.WaitOne(1500);
+                receive(data, 1500); // Do operations
                 int bytesTransferred = receiving ? 0 : ReceiveEventArg.BytesTransferred; // Get data
                 byte[] dataFinal = new byte[bytesTransferred];
                 Array.Copy(ReceiveEventArg.Buffer, dataFinal, bytesTransferred);
@@ -367,10 +374,7 @@ namespace BRIBENO
                 // before the reply is read.
                 Thread.Sleep(2500);
                 byte[] data = new byte[1024];
-                if (!receiving)
-                    ReceiveEventArg.SetBuffer(data, 0, data.Length);
-                bool pending = receiving || client.ReceiveAsync(ReceiveEventArg); // Do operations
-                receiving = pending && !receiveDone.WaitOne(1500);
+                receive(data, 1500); // Do operations
                 int bytesTransferred = receiving ? 0 : ReceiveEventArg.BytesTransferred; // Get data
                 byte[] dataFinal = new byte[bytesTransferred];
                 Array.Copy(ReceiveEventArg.Buffer, dataFinal, bytesTransferred);
@@ -507,11 +511,7 @@ namespace BRIBENO
             clientDone.WaitOne(1500);
             Thread.Sleep(3000);
             byte[] data = new byte[1024];
-            if (!receiving)
-                ReceiveEventArg.SetBuffer(data, 0, data.Length);
-            // A receive that goes pending is waited on as long as the send.
-            bool pending = receiving || client.ReceiveAsync(ReceiveEventArg); // Do operations
-            receiving = pending && !receiveDone.WaitOne(1500);
+            receive(data, 1500); // Do operations
             byte[] dataFinal = ReceiveEventArg.Buffer; // Get data
             // The loop scans the whole 1024-byte receive buffer, not just the bytes received.
             // Unused bytes stay zero and match none of the tests above.
@@ -581,10 +581,7 @@ namespace BRIBENO
             clientDone.WaitOne(500);
             Thread.Sleep(500);
             byte[] data = new byte[1024];
-            if (!receiving)
-                ReceiveEventArg.SetBuffer(data, 0, data.Length);
-            bool pending = receiving || client.ReceiveAsync(ReceiveEventArg); // Do operations
-            receiving = pending && !receiveDone.WaitOne(500);
+            receive(data, 500); // Do operations
 
             byte[] dataFinal = ReceiveEventArg.Buffer; // Get data
             // Index 0 of the 1024-byte receive buffer. It stays zero if nothing has arrived.

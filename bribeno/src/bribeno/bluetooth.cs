@@ -155,6 +155,14 @@ namespace bribeno
 			}
 		}
 		/// <summary>
+		/// Writes all of data to the session; false when the stream takes fewer bytes (-1 on a
+		/// failed link).
+		/// </summary>
+		bool write (byte[] data)
+		{
+			return this._session.OutputStream.Write (data, (uint)data.Length) >= data.Length;
+		}
+		/// <summary>
 		/// Sendcommands the specified message.
 		/// </summary>
 		/// <returns>The sendcommand.</returns>
@@ -169,11 +177,11 @@ namespace bribeno
 					// The run loop is pumped before each of the two writes. Each command therefore
 					// costs at least 2 × 0.3 s = 0.6 s.
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					if (!write (buf)) {
 						return "-1";
 					}
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					if (this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length) < CRLF_byte.Length) {
+					if (!write (CRLF_byte)) {
 						return "-1";
 					}
 				} catch (IOException) {
@@ -199,11 +207,11 @@ namespace bribeno
 				byte[] buf = System.Text.Encoding.GetEncoding (950).GetBytes (message);		//Big5
 				try {
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					if (!write (buf)) {
 						return "-1";
 					}
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					if (this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length) < CRLF_byte.Length) {
+					if (!write (CRLF_byte)) {
 						return "-1";
 					}
 				} catch (IOException) {
@@ -226,11 +234,11 @@ namespace bribeno
 				byte[] buf = System.Text.Encoding.UTF8.GetBytes (message);				//UTF-8
 				try {
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+					if (!write (buf)) {
 						return "-1";
 					}
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					if (this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length) < CRLF_byte.Length) {
+					if (!write (CRLF_byte)) {
 						return "-1";
 					}
 				} catch (IOException) {
@@ -255,11 +263,11 @@ namespace bribeno
 					
 				try {
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					if (this._session.OutputStream.Write (message, (uint)message.Length) < message.Length) {
+					if (!write (message)) {
 						return "-1";
 					}
 					NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-					if (this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length) < CRLF_byte.Length) {
+					if (!write (CRLF_byte)) {
 						return "-1";
 					}
 				} catch (IOException) {
@@ -301,7 +309,7 @@ namespace bribeno
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -326,7 +334,7 @@ namespace bribeno
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -409,7 +417,7 @@ namespace bribeno
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -453,7 +461,7 @@ namespace bribeno
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -479,7 +487,7 @@ namespace bribeno
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -500,7 +508,7 @@ namespace bribeno
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -522,7 +530,7 @@ namespace bribeno
 			byte[] buf = System.Text.Encoding.UTF8.GetBytes (tmpstr);
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -548,7 +556,7 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -596,7 +604,7 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -635,7 +643,7 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -676,7 +684,7 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -716,7 +724,7 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -757,7 +765,7 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -798,7 +806,7 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -842,7 +850,7 @@ namespace bribeno
 				// This overload pumps read_delay_time before writing, where the other queries use
 				// delay_time.
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (read_delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -884,7 +892,7 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -926,7 +934,7 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -967,7 +975,7 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -1042,7 +1050,7 @@ namespace bribeno
 			readBuf = new Byte[1024];
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -1125,13 +1133,13 @@ namespace bribeno
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
 				// The header, the data and CR LF are written back to back with no run loop pumping
 				// between them.
-				if (this._session.OutputStream.Write (downloadCommand, (uint)downloadCommand.Length) < downloadCommand.Length) {
+				if (!write (downloadCommand)) {
 					return "-1";
 				}
-				if (this._session.OutputStream.Write (fileArray, (uint)fileArray.Length) < fileArray.Length) {
+				if (!write (fileArray)) {
 					return "-1";
 				}
-				if (this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length) < CRLF_byte.Length) {
+				if (!write (CRLF_byte)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -1155,13 +1163,13 @@ namespace bribeno
 			
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (downloadCommand, (uint)downloadCommand.Length) < downloadCommand.Length) {
+				if (!write (downloadCommand)) {
 					return "-1";
 				}
-				if (this._session.OutputStream.Write (fileArray, (uint)fileArray.Length) < fileArray.Length) {
+				if (!write (fileArray)) {
 					return "-1";
 				}
-				if (this._session.OutputStream.Write (CRLF_byte, (uint)CRLF_byte.Length) < CRLF_byte.Length) {
+				if (!write (CRLF_byte)) {
 					return "-1";
 				}
 			} catch (IOException) {
@@ -1185,7 +1193,7 @@ namespace bribeno
 
 			try {
 				NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (delay_time));
-				if (this._session.OutputStream.Write (buf, (uint)buf.Length) < buf.Length) {
+				if (!write (buf)) {
 					return "-1";
 				}
 			} catch (IOException) {
